@@ -1,0 +1,15 @@
+using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
+
+namespace Quavenor
+{
+    [XamlCompilation(XamlCompilationOptions.Compile)]
+    public partial class CensusOverviewItemTemplate
+    {
+        public CensusOverviewItemTemplate()
+        {
+            // Builds the compiled XAML layout; controls and bindings exist only after this.
+            InitializeComponent();
+        }
+    }
+}

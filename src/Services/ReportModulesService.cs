@@ -1,0 +1,92 @@
+using System.Collections.Generic;
+
+namespace Quavenor.Services
+{
+    /// <summary>
+    /// Maps a report module name to the tiles a user may see, gated by the module codes held in the
+    /// user service.
+    /// </summary>
+    public class ReportModulesService : IReportModulesService
+    {
+        private IUserService UserService { get; }
+        
+        public ReportModulesService(IUserService userService)
+        {
+            UserService = userService;
+        }
+        
+        /// <summary>
+        /// Returns 0 for an unknown module name or when the user lacks the matching module, so
+        /// callers can hide the tile group.
+        /// </summary>
+        public int GetReportCountForModule(string module)
+        {
+            switch (module)
+            {
+                case "Census":
+                    // The module check runs before building tiles, so a user without the module
+                    // never gets a nonzero count.
+                    if (!UserService.HasCensusModel())
+                    {
+                        return 0;
+                    }
+                    return GetReportsForModule(module).Count;
+                case "Staffing":
+                    if (!UserService.HasPayrollModel())
+                    {
+                        return 0;
+                    }
+                    return GetReportsForModule(module).Count;
+                case "Clinical":
+                    if (!UserService.HasClinicalModel())
+                    {
+                        return 0;
+                    }
+                    return GetReportsForModule(module).Count;
+                default:
+                    return 0;
+            }
+        }
+
+        /// <summary>
+        /// Builds new tile objects on every call, so callers may change the returned tiles freely;
+        /// an unknown module yields an empty list.
+        /// </summary>
+        public List<Models.ReportTileData> GetReportsForModule(string module)
+        {
+            List<Models.ReportTileData> reportTileDataList = new List<Models.ReportTileData>();
+            
+            Models.ReportTileData Census = new Models.ReportTileData("DAILY CENSUS", 0, "\ue90f");
+            Models.ReportTileData Admissions = new Models.ReportTileData("ADMISSIONS", 0, "\ue900");
+            Models.ReportTileData Discharges = new Models.ReportTileData("DISCHARGES", 0, "\ue911");
+            
+            Models.ReportTileData StaffingSummary = new Models.ReportTileData("DAILY LABOR", 0, "\ue910");
+            
+            Models.ReportTileData CriticalLabs = new Models.ReportTileData("CRITICAL LABS", 0, "\ue91c");
+            Models.ReportTileData AbnormalVitals = new Models.ReportTileData("ABNORMAL VITALS", 0, "\ue927");
+            Models.ReportTileData HospitalTransfers = new Models.ReportTileData("HOSPITAL TRANSFERS", 0, "\ue91a");
+            
+            switch (module)
+            {
+                case "Census":
+                    // The order here sets each tile's position and therefore its background colour
+                    // below.
+                    reportTileDataList.AddRange(new[] { Census, HospitalTransfers, Admissions, Discharges });
+                    break;
+                case "Staffing":
+                    reportTileDataList.AddRange(new[] { StaffingSummary });
+                    break;
+                case "Clinical":
+                    reportTileDataList.AddRange(new[] { CriticalLabs, AbnormalVitals });
+                    break;
+            }
+            // Colour is chosen by index within this module's list, so the first tile of every
+            // module shares a colour.
+            for (int i = 0; i < reportTileDataList.Count; i++)
+            {
+                reportTileDataList[i].BackgroundColor = Helpers.Util.GetColorByLocation(i);
+            }
+            return reportTileDataList;
+        }
+    }
+}

@@ -1,0 +1,12 @@
+namespace Quavenor.ViewModels
+{
+    /// <summary>
+    /// Holds no state; it backs each report module item template.
+    /// </summary>
+    public class ReportModuleItemTemplateViewModel : ViewModelBase
+    {
+        public ReportModuleItemTemplateViewModel()
+        {
+        }
+    }
+}

@@ -1,0 +1,9 @@
+namespace Quavenor.ViewModels.Templates
+{
+    /// <summary>
+    /// Plain class with no members, not derived from ViewModelBase.
+    /// </summary>
+    public class TagViewModel
+    {
+    }
+}

@@ -1,0 +1,26 @@
+using System;
+using Quavenor.ViewModels;
+using ReactiveUI;
+using ReactiveUI.XamForms;
+using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
+
+namespace Quavenor.Views
+{
+    [XamlCompilation(XamlCompilationOptions.Compile)]
+    public partial class NoAccess : ReactiveContentPage<NoAccessViewModel>
+    {
+        public NoAccess()
+        {
+            InitializeComponent();
+            BindingContext = ViewModel;
+
+            // Runs each time the page is activated, so the button-to-command binding is created
+            // while the page is shown, and the button's enabled state follows the command.
+            this.WhenActivated((Action<Action<IDisposable>> disposableRegistration) =>
+            {
+                this.BindCommand(ViewModel, x => x.SignOutCommand, x => x.SignOutButton);
+            });
+        }
+    }
+}
