@@ -9,11 +9,19 @@ using Xamarin.Forms;
 using Xamarin.Forms.Internals;
 
 using Quavenor.Helpers;
+using Quavenor.Services;
+
+[assembly: Xamarin.Forms.Xaml.XamlCompilation(Xamarin.Forms.Xaml.XamlCompilationOptions.Compile)]
 
 namespace Quavenor
 {
     public partial class App : PrismApplication
     {
+        public static string Username { get; set; }
+        public static string TenantId { get; set; }
+        public static string ClientCode { get; set; }
+        public static string SelectedFacility { get; set; }
+
         /* 
          * The Xamarin Forms XAML Previewer in Visual Studio uses System.Activator.CreateInstance.
          * This imposes a limitation in which the App class must have a default constructor. 
@@ -34,13 +42,13 @@ namespace Quavenor
 
             // Failure comes back in the result rather than as an exception, so it has to be
             // checked here.
-            var navigationResult = await NavigationService.NavigateAsync(NavigationConstants.Authentication);
+            var navigationResult = await NavigationService.NavigateAsync(Const.NavigateSignIn);
 
             if (!navigationResult.Success)
             {
                 // A failed first navigation is only reported to analytics. Nothing retries it or
                 // navigates anywhere else.
-                Analytics.TrackEvent("Navigation failed" + " (" + "Navigation destination: " + NavigationConstants.Authentication + ")");
+                Analytics.TrackEvent("Navigation failed" + " (" + "Navigation destination: " + Const.NavigateSignIn + ")");
             }
         }
 
@@ -50,39 +58,13 @@ namespace Quavenor
         /// </summary>
         protected override void RegisterTypes(IContainerRegistry containerRegistry)
         {
-            containerRegistry.RegisterForNavigation<AuthenticationPage, AuthenticationPageViewModel>();
-            containerRegistry.RegisterForNavigation<LoginPage, LoginPageViewModel>();
-            containerRegistry.RegisterForNavigation<RegisterPage, RegisterPageViewModel>();
-            containerRegistry.RegisterForNavigation<RegisterWorkPage, RegisterWorkPageViewModel>();
-            containerRegistry.RegisterForNavigation<RolesAndResponsibilitiesPage, RolesAndResponsibilitiesPageViewModel>();
-            containerRegistry.RegisterForNavigation<RegisterAssignToCompanyPage, RegisterAssignToCompanyPageViewModel>();
-            containerRegistry.RegisterForNavigation<ForgotPasswordPage, ForgotPasswordPageViewModel>();
-            containerRegistry.RegisterForNavigation<AppShell, AppShellViewModel>();
-            containerRegistry.RegisterForNavigation<AdvertsPage, AdvertsPageViewModel>();
-            containerRegistry.RegisterForNavigation<MyAccountPage, MyAccountPageViewModel>();
-            containerRegistry.RegisterForNavigation<NewAdvertTypePage, NewAdvertTypePageViewModel>();
-            containerRegistry.RegisterForNavigation<NewAdvertFlatSalePage, NewAdvertFlatSalePageViewModel>();
-            containerRegistry.RegisterForNavigation<NewAdvertFlatRentPage, NewAdvertFlatRentPageViewModel>();
-            containerRegistry.RegisterForNavigation<NewAdvertHousePage, NewAdvertHousePageViewModel>();
-            containerRegistry.RegisterForNavigation<NewAdvertRentalHousePage, NewAdvertRentalHousePageViewModel>();
-            containerRegistry.RegisterForNavigation<NewAdvertOwnerDetailsPage, NewAdvertOwnerDetailsPageViewModel>();
-            containerRegistry.RegisterForNavigation<NewAdvertExtraDetailsPage, NewAdvertExtraDetailsPageViewModel>();
-            containerRegistry.RegisterForNavigation<MyAccountMenuPage, MyAccountMenuPageViewModel>();
-            containerRegistry.RegisterForNavigation<MyAccountMenuClosePage, MyAccountMenuClosePageViewModel>();
-            containerRegistry.RegisterForNavigation<ProfilePage, ProfilePageViewModel>();
-            containerRegistry.RegisterForNavigation<GeneralInfoPage, GeneralInfoPageViewModel>();
-            containerRegistry.RegisterForNavigation<RatingsPage, RatingsPageViewModel>();
-            containerRegistry.RegisterForNavigation<InvitationsPage, InvitationsPageViewModel>();
-            containerRegistry.RegisterForNavigation<EditProfilePersonalInfoPage, EditProfilePersonalInfoPageViewModel>();
-            containerRegistry.RegisterForNavigation<EditProfilePasswordPage, EditProfilePasswordPageViewModel>();
-            containerRegistry.RegisterForNavigation<EditProfileContactsPage, EditProfileContactsPageViewModel>();
-            containerRegistry.RegisterForNavigation<EditProfileCreditCardPage, EditProfileCreditCardPageViewModel>();
-            containerRegistry.RegisterForNavigation<EditProfileWorkPage, EditProfileWorkPageViewModel>();
-            containerRegistry.RegisterForNavigation<CompanySettingsPage, CompanySettingsPageViewModel>();
-            containerRegistry.RegisterForNavigation<CostResponsibilityPage, CostResponsibilityPageViewModel>();
-            containerRegistry.RegisterForNavigation<ProblemsReportingPage, ProblemsReportingPageViewModel>();
-            containerRegistry.RegisterForNavigation<CompanySettingsInvitationsPage, CompanySettingsInvitationsPageViewModel>();
-            containerRegistry.RegisterForNavigation<AdInvitationsPage, AdInvitationsPageViewModel>();
+            containerRegistry.RegisterForNavigation<NavigationPage>();
+            containerRegistry.RegisterForNavigation<SignIn, SignInViewModel>();
+
+            containerRegistry.RegisterSingleton<IAppCenterService, AppCenterService>();
+            containerRegistry.RegisterSingleton<IAuthenticationService, AuthenticationService>();
+            containerRegistry.RegisterSingleton<IHttpClientService, HttpClientService>();
+            containerRegistry.RegisterSingleton<IUserService, UserService>();
         }
 
         /// <summary>

@@ -2,10 +2,10 @@ namespace Quavenor
 {
     public class Constants
     {
-        public static string BaseApiAddress => "https://app.service-host.example:4300/";
+        public static string BaseApiAddress => AppSettingsManager.Settings["API_BASE_ADDRESS"];
 
         /// <summary>
-        /// Both settings are re-read on every access and throw if the key is missing from the
+        /// These settings are re-read on every access and throw if the key is missing from the
         /// loaded settings.
         /// </summary>
         public static string OauthScopes => AppSettingsManager.Settings["PROD_OAUTH_SCOPES"];

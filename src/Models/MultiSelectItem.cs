@@ -1,7 +1,7 @@
 using ReactiveUI.Fody.Helpers;
 
 using Quavenor.Rest.Dto;
-using Quavenor.Helpers.Util;
+using static Quavenor.Helpers.Util;
 
 namespace Quavenor.Models
 {

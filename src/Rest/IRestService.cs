@@ -3,7 +3,6 @@ using System.Reactive;
 using ReactiveUI;
 using Refit;
 using Quavenor.Models;
-using Quavenor.Rest.Body;
 using Quavenor.Rest.Dto;
 using Newtonsoft.Json;
 using System;       

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Reactive.Subjects;
-using Quavenor.Rest.Base;
 using Quavenor.Rest.Dto;
 using Microsoft.AppCenter.Crashes;
 using ReactiveUI;

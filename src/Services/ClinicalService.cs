@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Reactive.Subjects;
 using Quavenor.Rest.Dto;
-using MoreLinq.Extensions;
 
 namespace Quavenor.Services
 {

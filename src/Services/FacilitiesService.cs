@@ -8,14 +8,6 @@ using Splat;
 
 namespace Quavenor.Services
 {
-    public interface IFacilitiesService
-    {
-        void LoadFacilities();
-        BehaviorSubject<List<FacilityDto>> GetFacilities();
-        void SetSelectedFacility(FacilityDto facility);
-        BehaviorSubject<FacilityDto> GetSelectedFacility();
-        void ClearItems();
-    }
 	
 	/// <summary>
 	/// Facility list and selection are BehaviorSubjects, so late subscribers get the current value

@@ -6,10 +6,6 @@ using Refit;
 
 namespace Quavenor.Services
 {
-    public interface IHttpClientService
-    {
-        IRestService Rest();
-    }
 	
     public class HttpClientService : IHttpClientService
     {
@@ -32,7 +28,7 @@ namespace Quavenor.Services
         public IRestService Rest()
         {
             // Builds a new Refit proxy on each call over the shared client.
-            return RestService.For<IRestService>(Client);
+            return RestService.For<IRestService>(Client, new RefitSettings(new NewtonsoftJsonContentSerializer()));
         }
     }
 }

@@ -9,31 +9,6 @@ using Refit;
 
 namespace Quavenor.Services
 {
-    public interface ILaborService
-    {
-        BehaviorSubject<bool> LaborSummaryLoader { get; set; }
-        BehaviorSubject<string> LaborSummaryError { get; set; }
-        BehaviorSubject<List<LaborSummaryDto>> LaborSummaryItems { get; set; }
-        BehaviorSubject<bool> LaborDirectCareSummaryLoader { get; set; }
-        BehaviorSubject<string> LaborDirectCareSummaryError { get; set; }
-        BehaviorSubject<List<LaborSummaryDto>> LaborDirectCareSummaryItems { get; set; }
-        BehaviorSubject<bool> LaborByEmployeeLoader { get; set; }
-        BehaviorSubject<string> LaborByEmployeeError { get; set; }
-        BehaviorSubject<List<LaborByEmployeeDto>> LaborByEmployeeItems { get; set; }
-        BehaviorSubject<bool> LaborDirectCareTrendLoader { get; set; }
-        BehaviorSubject<string> LaborDirectCareTrendError { get; set; }
-        BehaviorSubject<List<LaborTrendDto>> LaborDirectCareTrendItems { get; set; }
-        BehaviorSubject<bool> LaborByCategoryLoader { get; set; }
-        BehaviorSubject<string> LaborByCategoryError { get; set; }
-        BehaviorSubject<List<LaborByCategoryDto>> LaborByCategoryItems { get; set; }
-        void LoadLaborSummary(DateTime startDate, DateTime endDate);
-        void LoadLaborDirectCareSummary();
-        void LoadLaborByEmployees(DateTime startDate, DateTime endDate);
-        void LoadLaborDirectCareTrend();
-        void LoadLaborByCategory(DateTime startDate, DateTime endDate);
-        void LoadLaborByCategory();
-        void ClearItems();
-    }
     
     /// <summary>
     /// Each report has three subjects: a loader flag, an error message and the items. Loaders start

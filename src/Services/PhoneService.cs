@@ -4,10 +4,6 @@ using Xamarin.Essentials;
 
 namespace Quavenor.Services
 {
-	public interface IPhoneService
-	{
-		void PlacePhoneCall(string number);
-	}
 
 	public class PhoneService : IPhoneService
 	{

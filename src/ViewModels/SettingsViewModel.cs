@@ -6,7 +6,6 @@ using Quavenor.Services;
 using Prism.Navigation;
 using ReactiveUI;
 using ReactiveUI.Fody.Helpers;
-using Quavenor.Resources;
 using Splat;
 using Xamarin.Forms;
 using Xamarin.Essentials;

@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Net;
-using Quavenor.Helpers.Util;
+using static Quavenor.Helpers.Util;
 using Quavenor.Models;
 using MoreLinq;
 using Newtonsoft.Json;

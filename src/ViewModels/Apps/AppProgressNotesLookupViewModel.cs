@@ -1,9 +1,9 @@
-using Quavenor.Extensions;
 using Quavenor.Helpers;
 using Quavenor.Models;
 using Quavenor.Rest.Dto;
 using Quavenor.Services;
 using Prism.Commands;
+using Prism.Common;
 using Prism.Navigation;
 using ReactiveUI;
 using ReactiveUI.Fody.Helpers;

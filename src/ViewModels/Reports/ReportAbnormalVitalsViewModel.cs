@@ -11,6 +11,7 @@ using Quavenor.Rest.Dto;
 using Quavenor.Services;
 using Prism.AppModel;
 using Prism.Commands;
+using Prism.Common;
 using Prism.Navigation;
 using ReactiveUI;
 using ReactiveUI.Fody.Helpers;

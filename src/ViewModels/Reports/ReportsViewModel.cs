@@ -9,7 +9,6 @@ using Quavenor.Models;
 using Quavenor.Services;
 using ReactiveUI;
 using System.Reactive.Linq;
-using Prism.Events;
 
 namespace Quavenor.ViewModels.Reports
 {

@@ -1,0 +1,262 @@
+// Stand-in for the phone: it starts the real App on the platform stand-in, shows the current page as
+// text (title, then each visible label, button, entry, picker, list row and tab, in layout order) and
+// takes touches. Alerts, toasts and the dialer print as lines.
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.Linq;
+using System.Reflection;
+using System.Text;
+using System.Threading;
+using Xamarin.Forms;
+using Xamarin.Forms.Internals;
+
+namespace PhoneHost
+{
+    public class Phone
+    {
+        private readonly UiThread _ui = new UiThread();
+        private static int _httpInFlight;
+        private AlertArguments _alert;
+        private Page _shownPage;
+
+        /// <summary>How long the screen may take to settle after a touch.</summary>
+        public TimeSpan SettleTimeout { get; set; } = TimeSpan.FromSeconds(30);
+
+        public Phone()
+        {
+            _ui.Crashed += e => Console.WriteLine($"[crash] {e.GetType().Name}: {e.Message}");
+            _ui.AfterWork += ShowAppearing;
+            HttpObserver.Start();
+        }
+
+        /// <summary>Starts the app as the platform does, and waits for its first screen.</summary>
+        public void Start(Func<Application> createApp)
+        {
+            _ui.Invoke(() =>
+            {
+                Device.PlatformServices = new PlatformServices(_ui);
+                Device.SetIdiom(TargetIdiom.Phone);
+                DependencyService.Register<ISystemResourcesProvider, SystemResourcesProvider>();
+                MessagingCenter.Subscribe<Page, AlertArguments>(this, Page.AlertSignalName, (page, alert) =>
+                {
+                    _alert = alert;
+                    var buttons = string.Join(" / ", new[] { alert.Accept, alert.Cancel }.Where(b => b != null));
+                    Console.WriteLine($"[alert] {alert.Title}: {alert.Message} ({buttons})");
+                });
+                Application.SetCurrentApplication(createApp());
+                return 0;
+            });
+            Settle();
+        }
+
+        public Page CurrentPage => _ui.Invoke(() => TopPage());
+
+        private static Page TopPage()
+        {
+            var main = Application.Current?.MainPage;
+            var page = main?.Navigation.ModalStack.LastOrDefault() ?? main;
+            while (page is NavigationPage navigationPage) page = navigationPage.CurrentPage;
+            return page;
+        }
+
+        /// <summary>The platform tells the page it shows, and the one it stops showing.</summary>
+        private void ShowAppearing()
+        {
+            var page = TopPage();
+            if (page == _shownPage) return;
+            _shownPage?.SendDisappearing();
+            _shownPage = page;
+            page?.SendAppearing();
+        }
+
+        /// <summary>The current screen, as the lines it shows.</summary>
+        public string Show() => _ui.Invoke(() =>
+        {
+            var page = TopPage();
+            var text = new StringBuilder();
+            text.AppendLine($"== {page?.Title ?? page?.GetType().Name} ==");
+            if (page != null) foreach (var line in Lines(page)) text.AppendLine(line);
+            return text.ToString();
+        });
+
+        private IEnumerable<string> Lines(Element root) =>
+            Visible(root).Select(Describe).Where(line => line != null);
+
+        /// <summary>The visible elements under root, depth first, in layout order.</summary>
+        internal static IEnumerable<Element> Visible(Element root)
+        {
+            if (root is VisualElement visual && !visual.IsVisible) yield break;
+            yield return root;
+            foreach (var child in Children(root))
+                foreach (var element in Visible(child))
+                    yield return element;
+        }
+
+        private static IEnumerable<Element> Children(Element element)
+        {
+            IEnumerable<Element> children = element switch
+            {
+                ContentPage page => new[] { page.Content },
+                ScrollView scroll => new[] { scroll.Content },
+                ContentView view => new[] { view.Content },
+                Grid grid => grid.Children.OrderBy(Grid.GetRow).ThenBy(Grid.GetColumn),
+                Layout layout => layout.Children.OfType<Element>(),
+                _ => ((IElementController)element).LogicalChildren,
+            };
+            return children.Where(child => child != null);
+        }
+
+        private static string Describe(Element element) => element switch
+        {
+            Button button => $"[{button.Text}]",
+            Label label => string.IsNullOrEmpty(Text(label)) ? null : Text(label),
+            Entry entry => $"<{entry.Placeholder}: {entry.Text}>",
+            SearchBar search => $"<{search.Placeholder}: {search.Text}>",
+            Picker picker => $"({picker.Title}: {picker.SelectedItem})",
+            ActivityIndicator indicator => indicator.IsRunning ? "(busy)" : null,
+            _ => null,
+        };
+
+        private static string Text(Label label) => label.FormattedText?.ToString() ?? label.Text;
+
+        private static bool Busy(Element root) =>
+            Visible(root).OfType<ActivityIndicator>().Any(indicator => indicator.IsRunning);
+
+        /// <summary>
+        /// Waits until the UI thread is idle, no request is in flight and no busy indicator shows.
+        /// </summary>
+        public void Settle()
+        {
+            var deadline = DateTime.UtcNow + SettleTimeout;
+            while (DateTime.UtcNow < deadline)
+            {
+                Thread.Sleep(50);
+                if (!_ui.IsIdle || Volatile.Read(ref _httpInFlight) > 0) continue;
+                if (DateTime.UtcNow - _ui.LastWork < TimeSpan.FromMilliseconds(200)) continue;
+                var page = TopPage();
+                if (_alert == null && page != null && _ui.Invoke(() => Busy(page))) continue;
+                return;
+            }
+        }
+
+        private void Touch(Action action)
+        {
+            _ui.Invoke(() => { action(); return 0; });
+            Settle();
+        }
+
+        private Element Find(Func<Element, bool> match, string what) =>
+            _ui.Invoke(() => Visible(TopPage()).FirstOrDefault(match)) ?? throw new InvalidOperationException($"No {what} on the screen");
+
+        /// <summary>Taps the first button or tappable element showing the text.</summary>
+        public void Tap(string text)
+        {
+            var element = Find(e => Describe(e) is string line && (line == text || line == $"[{text}]") && Tappable(e) != null, $"tappable '{text}'");
+            Touch(() => Tappable(element)());
+        }
+
+        private static Action Tappable(Element element)
+        {
+            if (element is Button button) return () => ((IButtonController)button).SendClicked();
+            for (var current = element; current != null && !(current is Page); current = current.Parent)
+            {
+                if (current is View view && view.GestureRecognizers.OfType<TapGestureRecognizer>().FirstOrDefault() is TapGestureRecognizer tap)
+                    return () => SendTapped(tap, view);
+            }
+            return null;
+        }
+
+        private static void SendTapped(TapGestureRecognizer tap, View view) =>
+            typeof(TapGestureRecognizer).GetMethod("SendTapped", BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public)
+                .Invoke(tap, new object[] { view });
+
+        /// <summary>Types into the entry or search bar with that placeholder or name, then presses enter.</summary>
+        public void Type(string field, string text)
+        {
+            var element = Find(e => (e is Entry entry && entry.Placeholder == field) || (e is SearchBar bar && bar.Placeholder == field)
+                || (e is InputView && e.FindByName(field) == e), $"field '{field}'");
+            Touch(() =>
+            {
+                ((InputView)element).Text = text;
+                if (element is Entry entry) ((IEntryController)entry).SendCompleted();
+                if (element is SearchBar bar) ((ISearchBarController)bar).OnSearchButtonPressed();
+            });
+        }
+
+        /// <summary>Picks the item in the picker with that title or shown value.</summary>
+        public void Pick(string picker, string item)
+        {
+            var element = (Picker)Find(e => e is Picker p && (p.Title == picker || p.SelectedItem?.ToString() == picker), $"picker '{picker}'");
+            Touch(() =>
+            {
+                var items = element.ItemsSource?.Cast<object>().Select(element.ItemDisplayBinding == null ? (Func<object, string>)(o => o?.ToString()) : o => Display(element, o)).ToList()
+                    ?? element.Items.ToList();
+                var index = items.IndexOf(item);
+                if (index < 0) throw new InvalidOperationException($"No item '{item}' in the picker");
+                element.SelectedIndex = index;
+            });
+        }
+
+        private static string Display(Picker picker, object item)
+        {
+            var probe = new Label { BindingContext = item };
+            probe.SetBinding(Label.TextProperty, picker.ItemDisplayBinding);
+            return probe.Text;
+        }
+
+        /// <summary>Pulls the visible list down to refresh it.</summary>
+        public void Pull()
+        {
+            var refresh = (RefreshView)Find(e => e is RefreshView, "refreshable list");
+            Touch(() => refresh.IsRefreshing = true);
+        }
+
+        /// <summary>The device's back button.</summary>
+        public void Back() => Touch(async () =>
+        {
+            var page = TopPage();
+            if (page.SendBackButtonPressed()) return;
+            var main = Application.Current.MainPage;
+            if (main.Navigation.ModalStack.Contains(page)) await main.Navigation.PopModalAsync();
+            else if (page.Parent is NavigationPage stack && stack.Navigation.NavigationStack.Count > 1) await stack.PopAsync();
+        });
+
+        /// <summary>Answers the open alert with one of its buttons.</summary>
+        public void Answer(string button)
+        {
+            var alert = _alert ?? throw new InvalidOperationException("No alert is open");
+            if (button != alert.Accept && button != alert.Cancel) throw new InvalidOperationException($"The alert has no '{button}'");
+            _alert = null;
+            Touch(() => alert.SetResult(button == alert.Accept));
+        }
+
+        /// <summary>Counts the app's HTTP requests in flight, so the screen is not shown half loaded.</summary>
+        private class HttpObserver : IObserver<DiagnosticListener>, IObserver<KeyValuePair<string, object>>
+        {
+            private static bool _started;
+
+            public static void Start()
+            {
+                if (_started) return;
+                _started = true;
+                DiagnosticListener.AllListeners.Subscribe(new HttpObserver());
+            }
+
+            public void OnNext(DiagnosticListener listener)
+            {
+                if (listener.Name == "HttpHandlerDiagnosticListener") listener.Subscribe(this);
+            }
+
+            public void OnNext(KeyValuePair<string, object> value)
+            {
+                if (value.Key == "System.Net.Http.HttpRequestOut.Start") Interlocked.Increment(ref _httpInFlight);
+                if (value.Key == "System.Net.Http.HttpRequestOut.Stop") Interlocked.Decrement(ref _httpInFlight);
+            }
+
+            public void OnCompleted() { }
+            public void OnError(Exception error) { }
+        }
+    }
+}
