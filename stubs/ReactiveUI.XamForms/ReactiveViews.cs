@@ -17,7 +17,7 @@ namespace ReactiveUI.XamForms
             nameof(ViewModel), typeof(TViewModel), typeof(IViewFor<TViewModel>), null,
             propertyChanged: (bindable, oldValue, newValue) => bindable.BindingContext = newValue);
 
-        static ReactiveContentPage() => Registrations.Register();
+        static ReactiveContentPage() => PlatformRegistrations.Ensure();
 
         public TViewModel ViewModel { get => (TViewModel)GetValue(ViewModelProperty); set => SetValue(ViewModelProperty, value); }
 
@@ -36,7 +36,7 @@ namespace ReactiveUI.XamForms
             nameof(ViewModel), typeof(TViewModel), typeof(IViewFor<TViewModel>), null,
             propertyChanged: (bindable, oldValue, newValue) => bindable.BindingContext = newValue);
 
-        static ReactiveContentView() => Registrations.Register();
+        static ReactiveContentView() => PlatformRegistrations.Ensure();
 
         public TViewModel ViewModel { get => (TViewModel)GetValue(ViewModelProperty); set => SetValue(ViewModelProperty, value); }
 
@@ -88,16 +88,17 @@ namespace ReactiveUI.XamForms
         }
     }
 
-    public static class Registrations
+    /// <summary>Registers the activation fetcher and puts the main-thread scheduler on the UI thread.</summary>
+    public static class PlatformRegistrations
     {
-        private static bool _registered;
+        private static bool _ensured;
 
-        public static void Register()
+        public static void Ensure()
         {
-            if (_registered) return;
-            _registered = true;
-            Locator.CurrentMutable.RegisterConstant(new ActivationForViewFetcher(), typeof(IActivationForViewFetcher));
+            if (_ensured) return;
+            _ensured = true;
             RxApp.MainThreadScheduler = new XamarinFormsScheduler();
+            Locator.CurrentMutable.RegisterConstant(new ActivationForViewFetcher(), typeof(IActivationForViewFetcher));
         }
     }
 }
