@@ -63,7 +63,12 @@ namespace Quavenor
 
             containerRegistry.RegisterSingleton<IAppCenterService, AppCenterService>();
             containerRegistry.RegisterSingleton<IAuthenticationService, AuthenticationService>();
+            containerRegistry.RegisterSingleton<ICensusService, CensusService>();
+            containerRegistry.RegisterSingleton<IClinicalService, ClinicalService>();
+            containerRegistry.RegisterSingleton<IFacilitiesService, FacilitiesService>();
             containerRegistry.RegisterSingleton<IHttpClientService, HttpClientService>();
+            containerRegistry.RegisterSingleton<ILaborService, LaborService>();
+            containerRegistry.RegisterSingleton<IResidentService, ResidentService>();
             containerRegistry.RegisterSingleton<IUserService, UserService>();
         }
 

@@ -1,9 +1,21 @@
+using System;
 using System.Linq;
 
 namespace Quavenor.Helpers
 {
     public static class Util
     {
+        /// <summary>The first day of the date's week, weeks starting on firstDay.</summary>
+        public static DateTime StartOfWeek(this DateTime date, DayOfWeek firstDay) =>
+            date.Date.AddDays(-(((int)date.DayOfWeek - (int)firstDay + 7) % 7));
+
+        /// <summary>The last day of the date's week, weeks starting on firstDay.</summary>
+        public static DateTime EndOfWeek(this DateTime date, DayOfWeek firstDay) => date.StartOfWeek(firstDay).AddDays(6);
+
+        public static DateTime StartOfMonth(this DateTime date) => new DateTime(date.Year, date.Month, 1);
+
+        public static DateTime EndOfMonth(this DateTime date) => date.StartOfMonth().AddMonths(1).AddDays(-1);
+
         /// <summary>Removes punctuation from both ends of the text.</summary>
         public static string TrimPunctuation(this string value)
         {
