@@ -98,6 +98,8 @@ namespace PhoneHost
         {
             IEnumerable<Element> children = element switch
             {
+                ListView list => Rows(list),
+                Cell => Enumerable.Empty<Element>(),
                 ContentPage page => new[] { page.Content },
                 ScrollView scroll => new[] { scroll.Content },
                 ContentView view => new[] { view.Content },
@@ -108,8 +110,25 @@ namespace PhoneHost
             return children.Where(child => child != null);
         }
 
+        /// <summary>A list's rows: its cells, group headers included, made as the platform makes them.</summary>
+        private static IEnumerable<Element> Rows(ListView list)
+        {
+            var items = ((ITemplatedItemsView<Cell>)list).TemplatedItems;
+            if (!list.IsGroupingEnabled) return items.Cast<Cell>().ToList();
+            var rows = new List<Element>();
+            for (var i = 0; i < items.Count; i++)
+            {
+                var group = items.GetGroup(i);
+                rows.Add(group.HeaderContent);
+                rows.AddRange(group.Cast<Cell>());
+            }
+            return rows;
+        }
+
         private static string Describe(Element element) => element switch
         {
+            ViewCell cell => string.Join(" | ", Visible(cell.View).Select(Describe).Where(line => line != null)),
+            TextCell cell => cell.Text,
             Button button => $"[{button.Text}]",
             Label label => string.IsNullOrEmpty(Text(label)) ? null : Text(label),
             Entry entry => $"<{entry.Placeholder}: {entry.Text}>",
@@ -153,12 +172,19 @@ namespace PhoneHost
         /// <summary>Taps the first button or tappable element showing the text.</summary>
         public void Tap(string text)
         {
-            var element = Find(e => Describe(e) is string line && (line == text || line == $"[{text}]") && Tappable(e) != null, $"tappable '{text}'");
+            var element = Find(e => Describe(e) is string line && (line == text || line == $"[{text}]" || (e is Cell && line.Split(" | ").Contains(text)))
+                && Tappable(e) != null, $"tappable '{text}'");
             Touch(() => Tappable(element)());
         }
 
         private static Action Tappable(Element element)
         {
+            if (element is Cell cell && cell.Parent is ListView list)
+            {
+                var items = ((ITemplatedItemsView<Cell>)list).TemplatedItems;
+                var index = items.GetGlobalIndexOfItem(cell.BindingContext);
+                return () => ((IListViewController)list).NotifyRowTapped(index, cell);
+            }
             if (element is Button button) return () => ((IButtonController)button).SendClicked();
             for (var current = element; current != null && !(current is Page); current = current.Parent)
             {
