@@ -60,6 +60,10 @@ namespace Quavenor
         {
             containerRegistry.RegisterForNavigation<NavigationPage>();
             containerRegistry.RegisterForNavigation<SignIn, SignInViewModel>();
+            containerRegistry.RegisterForNavigation<NoAccess, NoAccessViewModel>();
+            containerRegistry.RegisterForNavigation<Tabs, TabsViewModel>();
+            containerRegistry.RegisterForNavigation<WhatsNew, WhatsNewViewModel>();
+            containerRegistry.RegisterForNavigation<Validate, ValidateViewModel>();
 
             containerRegistry.RegisterSingleton<IAppCenterService, AppCenterService>();
             containerRegistry.RegisterSingleton<IAuthenticationService, AuthenticationService>();
@@ -68,6 +72,7 @@ namespace Quavenor
             containerRegistry.RegisterSingleton<IFacilitiesService, FacilitiesService>();
             containerRegistry.RegisterSingleton<IHttpClientService, HttpClientService>();
             containerRegistry.RegisterSingleton<ILaborService, LaborService>();
+            containerRegistry.RegisterSingleton<IReportModulesService, ReportModulesService>();
             containerRegistry.RegisterSingleton<IResidentService, ResidentService>();
             containerRegistry.RegisterSingleton<IUserService, UserService>();
         }

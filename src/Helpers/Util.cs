@@ -5,6 +5,14 @@ namespace Quavenor.Helpers
 {
     public static class Util
     {
+        private static readonly string[] TileColors = { "#1E88E5", "#43A047", "#FB8C00", "#8E24AA", "#00897B", "#E53935" };
+
+        /// <summary>A view shows what the view model is not: loaded hides the spinner, and so on.</summary>
+        public static bool ViewModelToViewConverterFunc(bool value) => !value;
+
+        /// <summary>A tile's colour by its place in the list, repeating after six.</summary>
+        public static string GetColorByLocation(int index) => TileColors[index % TileColors.Length];
+
         /// <summary>The first day of the date's week, weeks starting on firstDay.</summary>
         public static DateTime StartOfWeek(this DateTime date, DayOfWeek firstDay) =>
             date.Date.AddDays(-(((int)date.DayOfWeek - (int)firstDay + 7) % 7));

@@ -33,7 +33,7 @@ namespace Quavenor.Services
 			if (_facilitiesDisposable != null)
 				return;
 			
-			var errorParams = new Dictionary<string, string> { { "Message", "Failed to load facilities" }, { "Username", App.Username } };
+			var errorParams = new Dictionary<string, string> { { "Message", "Failed to load facilities" } };
 
 			_facilitiesDisposable = HttpClientService.Rest().GetFacilities().Subscribe(
 				facilitiesResult =>
@@ -55,6 +55,7 @@ namespace Quavenor.Services
 
                         if (selectedFacility != null)
                         {
+                            App.SelectedFacility = selectedFacility.FacName;
                             _selectedFacility.OnNext(selectedFacility);
                         }
                     }

@@ -69,8 +69,7 @@ namespace Quavenor.Services
         public UserDto LoadUserAwait()
         {
             var properties = new Dictionary<string, string> {
-                { "Message", "No User info" },
-                { "Username", App.Username }
+                { "Message", "No User info" }
             };
             
             try

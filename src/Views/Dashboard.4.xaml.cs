@@ -5,14 +5,8 @@ using Xamarin.Forms.Xaml;
 
 namespace Quavenor.Views
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class Dashboard : ReactiveContentView<DashboardViewModel>
     {
-        public Dashboard()
-        {
-            InitializeComponent();
-        }
-
         /// <summary>
         /// Each template's factory runs once per header it inflates, so every header gets its own
         /// Label; a single shared Label could only have one parent.

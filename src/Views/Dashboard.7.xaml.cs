@@ -10,17 +10,8 @@ namespace Quavenor.Views
     using System.Reactive.Disposables;
     
     
-    [global::Xamarin.Forms.Xaml.XamlFilePathAttribute("Views\\Dashboard.xaml")]
-    [global::Xamarin.Forms.Xaml.XamlCompilationAttribute(global::Xamarin.Forms.Xaml.XamlCompilationOptions.Compile)]
     public partial class Dashboard : ReactiveContentView<DashboardViewModel>
     {
-        public Dashboard()
-        {
-            InitializeComponent();
-
-            this.WhenActivated(d => {});
-        }
-
         private object FindResource(string key)
         {
             // Looks in this view's own resources first, then the application's; returns null when

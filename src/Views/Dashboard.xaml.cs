@@ -17,6 +17,12 @@ namespace Quavenor.Views
         public Dashboard()
         {
             InitializeComponent();
+            PayorColumn.CellTemplate = PayorLabelTemplate;
+            TotalCensusColumn.CellTemplate = TotalCensusLabelTemplate;
+            PayerVarianceColumn.CellTemplate = new DataTemplate(() => new VarianceDataTemplate().LoadDataTemplate());
+            CategoryColumn.CellTemplate = CategoryHeaderTemplate;
+            ProductiveHppdColumn.CellTemplate = ProductiveHppdHeaderTemplate;
+            YesterdayVarianceColumn.CellTemplate = CreateProductiveHppdVarianceTemplate();
 
             // BindingContext is set from ViewModel before activation; if ViewModel is still null
             // here, XAML bindings see a null context until it is assigned again, while the

@@ -17,7 +17,7 @@ namespace Quavenor.Views
 
             // Runs each time the page is activated, so the button-to-command binding is created
             // while the page is shown, and the button's enabled state follows the command.
-            this.WhenActivated((Action<Action<IDisposable>> disposableRegistration) =>
+            this.WhenActivated(disposableRegistration =>
             {
                 this.BindCommand(ViewModel, x => x.SignOutCommand, x => x.SignOutButton);
             });

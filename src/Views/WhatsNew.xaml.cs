@@ -13,14 +13,10 @@ namespace Quavenor.Views
 	{
         public WhatsNew()
 		{
-			// Must run first so the WebView field exists before the binding below uses it.
+			// Must run first; the XAML's HtmlWebViewSource then binds HtmlString through this BindingContext.
 			InitializeComponent ();
 
             BindingContext = ViewModel;
-
-            // The binding is disposed when the page deactivates, so the web view follows
-            // HtmlString only while the screen is open.
-            this.WhenActivated(disposables => this.OneWayBind(ViewModel, vm => vm.HtmlString, view => view.WebView.Source).DisposeWith(disposables));
         }
     }
 }

@@ -11,8 +11,10 @@ using System.Text.Json;
 using Api;
 using Microsoft.AspNetCore.Builder;
 using Microsoft.AspNetCore.Http;
+using Microsoft.Extensions.Logging;
 
 var builder = WebApplication.CreateBuilder(args);
+builder.Logging.SetMinimumLevel(LogLevel.Warning);
 var app = builder.Build();
 var seedPath = Environment.GetEnvironmentVariable("SEED_FILE") ?? Path.Combine(AppContext.BaseDirectory, "seed.json");
 var seed = Seed.Load(seedPath);
@@ -65,6 +67,13 @@ Route("GET", "/api/Resident/GetLabs", (q, r) => Json(r.Labs(q.Query["residentId"
 Route("GET", "/api/Resident/GetProgressNotes", (q, r) => Json(r.ProgressNotes(q.Query["residentId"], null, Query.Int(q, "hours"))));
 Route("GET", "/api/Resident/GetProgressNotesByEntity", (q, r) => Json(r.ProgressNotes(null, Query.Int(q, "entityId"), Query.Int(q, "hours"))));
 Route("GET", "/api/Mobile/GetChangelog", (q, r) => Json(r.Changelog()));
+
+SignIn.Map(app, seed);
+app.Use(async (context, next) =>
+{
+    await next();
+    if (context.Response.StatusCode == 404) Console.Error.WriteLine($"404 {context.Request.Method} {context.Request.Path}{context.Request.QueryString}");
+});
 
 app.Run();
 

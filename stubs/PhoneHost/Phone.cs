@@ -20,13 +20,18 @@ namespace PhoneHost
         private static int _httpInFlight;
         private AlertArguments _alert;
         private Page _shownPage;
+        private Page _mainPage;
 
         /// <summary>How long the screen may take to settle after a touch.</summary>
         public TimeSpan SettleTimeout { get; set; } = TimeSpan.FromSeconds(30);
 
         public Phone()
         {
-            _ui.Crashed += e => Console.WriteLine($"[crash] {e.GetType().Name}: {e.Message}");
+            _ui.Crashed += e =>
+            {
+                Console.WriteLine($"[crash] {e.GetType().Name}: {e.Message}");
+                Console.Error.WriteLine(e);
+            };
             _ui.AfterWork += ShowAppearing;
             HttpObserver.Start();
         }
@@ -37,6 +42,8 @@ namespace PhoneHost
             _ui.Invoke(() =>
             {
                 Device.PlatformServices = new PlatformServices(_ui);
+                // Loaded before the dependency service first looks, so it finds the XAML resource loader.
+                typeof(Xamarin.Forms.Xaml.Extensions).Assembly.GetTypes();
                 Device.SetIdiom(TargetIdiom.Phone);
                 DependencyService.Register<ISystemResourcesProvider, SystemResourcesProvider>();
                 MessagingCenter.Subscribe<Page, AlertArguments>(this, Page.AlertSignalName, (page, alert) =>
@@ -61,9 +68,25 @@ namespace PhoneHost
             return page;
         }
 
-        /// <summary>The platform tells the page it shows, and the one it stops showing.</summary>
+        private static readonly PropertyInfo IsPlatformEnabled =
+            typeof(VisualElement).GetProperty("IsPlatformEnabled", BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
+
+        /// <summary>
+        /// The platform marks the pages it shows as rendered (a page holds its alerts until then),
+        /// tells the page it shows, and the one it stops showing.
+        /// </summary>
         private void ShowAppearing()
         {
+            var main = Application.Current?.MainPage;
+            if (main != _mainPage)
+            {
+                // A new main page starts with no pages over it, as on a device.
+                _mainPage = main;
+                while (main?.Navigation.ModalStack.Count > 0) main.Navigation.PopModalAsync(false);
+            }
+            if (main != null)
+                foreach (var shown in new[] { main }.Concat(main.Navigation.ModalStack).SelectMany(p => p is NavigationPage n ? new[] { p }.Concat(n.Navigation.NavigationStack) : new[] { p }))
+                    if (!(bool)IsPlatformEnabled.GetValue(shown)) IsPlatformEnabled.SetValue(shown, true);
             var page = TopPage();
             if (page == _shownPage) return;
             _shownPage?.SendDisappearing();
@@ -77,7 +100,11 @@ namespace PhoneHost
             var page = TopPage();
             var text = new StringBuilder();
             text.AppendLine($"== {page?.Title ?? page?.GetType().Name} ==");
-            if (page != null) foreach (var line in Lines(page)) text.AppendLine(line);
+            if (page == null) return text.ToString();
+            if (NavigationPage.GetTitleView(page) is View titleView)
+                foreach (var line in Lines(titleView)) text.AppendLine(line);
+            foreach (var item in page.ToolbarItems) text.AppendLine($"[{ToolbarText(item)}]");
+            foreach (var line in Lines(page)) text.AppendLine(line);
             return text.ToString();
         });
 
@@ -125,15 +152,25 @@ namespace PhoneHost
             return rows;
         }
 
+        private static string ToolbarText(ToolbarItem item) => item.Text ?? (item.IconImageSource as FontImageSource)?.Glyph;
+
+        /// <summary>HTML as the text it shows: tags dropped, a block's end a line break.</summary>
+        private static string HtmlText(string html) => html == null ? null : System.Net.WebUtility.HtmlDecode(
+            System.Text.RegularExpressions.Regex.Replace(
+                System.Text.RegularExpressions.Regex.Replace(html, "</(h[1-6]|p|li|div)>|<br ?/?>", "\n"), "<[^>]+>", "")).Trim();
+
         private static string Describe(Element element) => element switch
         {
+            Microcharts.Forms.ChartView chart => chart.Chart == null ? null
+                : "[chart] " + string.Join(", ", chart.Chart.Entries.Select(e => e.Value.ToString(System.Globalization.CultureInfo.InvariantCulture))),
+            WebView web => HtmlText((web.Source as HtmlWebViewSource)?.Html),
             ViewCell cell => string.Join(" | ", Visible(cell.View).Select(Describe).Where(line => line != null)),
             TextCell cell => cell.Text,
             Button button => $"[{button.Text}]",
-            Label label => string.IsNullOrEmpty(Text(label)) ? null : Text(label),
+            Label label => string.IsNullOrEmpty(Text(label)) ? null : label.TextType == TextType.Html ? HtmlText(Text(label)) : Text(label),
             Entry entry => $"<{entry.Placeholder}: {entry.Text}>",
             SearchBar search => $"<{search.Placeholder}: {search.Text}>",
-            Picker picker => $"({picker.Title}: {picker.SelectedItem})",
+            Picker picker => string.IsNullOrEmpty(picker.Title) ? $"({picker.SelectedItem})" : $"({picker.Title}: {picker.SelectedItem})",
             ActivityIndicator indicator => indicator.IsRunning ? "(busy)" : null,
             _ => null,
         };
@@ -167,11 +204,25 @@ namespace PhoneHost
         }
 
         private Element Find(Func<Element, bool> match, string what) =>
-            _ui.Invoke(() => Visible(TopPage()).FirstOrDefault(match)) ?? throw new InvalidOperationException($"No {what} on the screen");
+            _ui.Invoke(() => Screen(TopPage()).FirstOrDefault(match)) ?? throw new InvalidOperationException($"No {what} on the screen");
+
+        /// <summary>What the screen shows: the page's title view, then the page.</summary>
+        private static IEnumerable<Element> Screen(Page page)
+        {
+            if (page == null) return Enumerable.Empty<Element>();
+            var titleView = NavigationPage.GetTitleView(page);
+            return (titleView == null ? Enumerable.Empty<Element>() : Visible(titleView)).Concat(Visible(page));
+        }
 
         /// <summary>Taps the first button or tappable element showing the text.</summary>
         public void Tap(string text)
         {
+            var toolbarItem = _ui.Invoke(() => TopPage()?.ToolbarItems.FirstOrDefault(item => ToolbarText(item) == text));
+            if (toolbarItem != null)
+            {
+                Touch(() => ((IMenuItemController)toolbarItem).Activate());
+                return;
+            }
             var element = Find(e => Describe(e) is string line && (line == text || line == $"[{text}]" || (e is Cell && line.Split(" | ").Contains(text)))
                 && Tappable(e) != null, $"tappable '{text}'");
             Touch(() => Tappable(element)());

@@ -1,4 +1,3 @@
-using Quavenor.Models.Reports.CensusOverview;
 using Microcharts;
 using Quavenor.Rest.Dto;
 using Newtonsoft.Json;

@@ -8,7 +8,6 @@ using ReactiveUI;
 using ReactiveUI.XamForms;
 using UXDivers.Grial;
 using Xamarin.Forms;
-using FFImageLoading.Svg.Forms;
 using Xamarin.Forms.Xaml;
 
 namespace Quavenor.Views.Apps

@@ -1,6 +1,5 @@
 using System.Collections.ObjectModel;
 
-using FFImageLoading.Svg.Forms;
 
 using Quavenor.Models;
 using Quavenor.ViewModels.Reports;

@@ -1,7 +1,7 @@
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 
-namespace Quavenor
+namespace Quavenor.Views.Templates
 {
     [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class CensusOverviewItemTemplate
