@@ -60,6 +60,9 @@ namespace PhoneHost
 
         public Page CurrentPage => _ui.Invoke(() => TopPage());
 
+        /// <summary>Runs code of the app's on the UI thread, as the platform would, and waits for the screen.</summary>
+        public void Run(Action action) => Touch(action);
+
         private static Page TopPage()
         {
             var main = Application.Current?.MainPage;
@@ -172,13 +175,14 @@ namespace PhoneHost
             SearchBar search => $"<{search.Placeholder}: {search.Text}>",
             Picker picker => string.IsNullOrEmpty(picker.Title) ? $"({picker.SelectedItem})" : $"({picker.Title}: {picker.SelectedItem})",
             ActivityIndicator indicator => indicator.IsRunning ? "(busy)" : null,
+            RefreshView refresh => refresh.IsRefreshing ? "(refreshing)" : null,
             _ => null,
         };
 
         private static string Text(Label label) => label.FormattedText?.ToString() ?? label.Text;
 
         private static bool Busy(Element root) =>
-            Visible(root).OfType<ActivityIndicator>().Any(indicator => indicator.IsRunning);
+            Visible(root).Any(e => (e is ActivityIndicator indicator && indicator.IsRunning) || (e is RefreshView refresh && refresh.IsRefreshing));
 
         /// <summary>
         /// Waits until the UI thread is idle, no request is in flight and no busy indicator shows.
@@ -230,7 +234,7 @@ namespace PhoneHost
 
         private static Action Tappable(Element element)
         {
-            if (element is Cell cell && cell.Parent is ListView list)
+            if (element is Cell cell && cell.Parent is ListView list && list.SelectionMode != ListViewSelectionMode.None)
             {
                 var items = ((ITemplatedItemsView<Cell>)list).TemplatedItems;
                 var index = items.GetGlobalIndexOfItem(cell.BindingContext);

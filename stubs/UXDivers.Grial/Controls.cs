@@ -34,8 +34,8 @@ namespace UXDivers.Grial
     }
 
     /// <summary>
-    /// Makes one view per item of ItemsSource from ItemTemplate, with the item as its context; a tap
-    /// on an item runs ItemClickCommand with the item.
+    /// Makes one view per item of ItemsSource from ItemTemplate, with the item as its context; where
+    /// there is an ItemClickCommand, a tap on an item runs it with the item.
     /// </summary>
     internal class ItemViews
     {
@@ -74,13 +74,16 @@ namespace UXDivers.Grial
                 var template = ItemTemplate is DataTemplateSelector selector ? selector.SelectTemplate(item, _layout) : ItemTemplate;
                 var view = (View)template.CreateContent();
                 view.BindingContext = item;
-                var tap = new TapGestureRecognizer();
-                tap.Tapped += (s, e) =>
+                var command = Command?.Invoke();
+                if (command != null)
                 {
-                    var command = Command?.Invoke();
-                    if (command?.CanExecute(item) == true) command.Execute(item);
-                };
-                view.GestureRecognizers.Add(tap);
+                    var tap = new TapGestureRecognizer();
+                    tap.Tapped += (s, e) =>
+                    {
+                        if (command.CanExecute(item)) command.Execute(item);
+                    };
+                    view.GestureRecognizers.Add(tap);
+                }
                 _place(view, index++);
                 _layout.Children.Add(view);
             }
@@ -94,7 +97,8 @@ namespace UXDivers.Grial
             propertyChanged: (b, o, n) => ((GridView)b)._items.SetItems((IEnumerable)n));
         public static readonly BindableProperty ItemTemplateProperty = BindableProperty.Create(nameof(ItemTemplate), typeof(DataTemplate), typeof(GridView), null,
             propertyChanged: (b, o, n) => { ((GridView)b)._items.ItemTemplate = (DataTemplate)n; ((GridView)b)._items.Build(); });
-        public static readonly BindableProperty ItemClickCommandProperty = BindableProperty.Create(nameof(ItemClickCommand), typeof(ICommand), typeof(GridView), null);
+        public static readonly BindableProperty ItemClickCommandProperty = BindableProperty.Create(nameof(ItemClickCommand), typeof(ICommand), typeof(GridView), null,
+            propertyChanged: (b, o, n) => ((GridView)b)._items.Build());
         public static readonly BindableProperty ColumnCountProperty = BindableProperty.Create(nameof(ColumnCount), typeof(int), typeof(GridView), 1,
             propertyChanged: (b, o, n) => ((GridView)b)._items.Build());
         public static readonly BindableProperty ItemHeightProperty = BindableProperty.Create(nameof(ItemHeight), typeof(double), typeof(GridView), -1.0);
@@ -126,7 +130,8 @@ namespace UXDivers.Grial
             propertyChanged: (b, o, n) => ((Repeater)b)._items.SetItems((IEnumerable)n));
         public static readonly BindableProperty ItemTemplateProperty = BindableProperty.Create(nameof(ItemTemplate), typeof(DataTemplate), typeof(Repeater), null,
             propertyChanged: (b, o, n) => { ((Repeater)b)._items.ItemTemplate = (DataTemplate)n; ((Repeater)b)._items.Build(); });
-        public static readonly BindableProperty ItemClickCommandProperty = BindableProperty.Create(nameof(ItemClickCommand), typeof(ICommand), typeof(Repeater), null);
+        public static readonly BindableProperty ItemClickCommandProperty = BindableProperty.Create(nameof(ItemClickCommand), typeof(ICommand), typeof(Repeater), null,
+            propertyChanged: (b, o, n) => ((Repeater)b)._items.Build());
         public static readonly BindableProperty ItemSizeProperty = BindableProperty.Create(nameof(ItemSize), typeof(double), typeof(Repeater), -1.0);
 
         private readonly ItemViews _items;

@@ -29,7 +29,8 @@ namespace UXDivers.Grial
             propertyChanged: (b, o, n) => ((DataGrid)b)._list.ItemsSource = (IEnumerable)n);
         public static readonly BindableProperty RowHeightProperty = BindableProperty.Create(nameof(RowHeight), typeof(int), typeof(DataGrid), 40,
             propertyChanged: (b, o, n) => ((DataGrid)b)._list.RowHeight = (int)n);
-        public static readonly BindableProperty SelectionModeProperty = BindableProperty.Create(nameof(SelectionMode), typeof(DataGridSelectionMode), typeof(DataGrid), DataGridSelectionMode.None);
+        public static readonly BindableProperty SelectionModeProperty = BindableProperty.Create(nameof(SelectionMode), typeof(DataGridSelectionMode), typeof(DataGrid), DataGridSelectionMode.None,
+            propertyChanged: (b, o, n) => ((DataGrid)b)._list.SelectionMode = (DataGridSelectionMode)n == DataGridSelectionMode.None ? ListViewSelectionMode.None : ListViewSelectionMode.Single);
         public static readonly BindableProperty SelectedBackgroundColorProperty = BindableProperty.Create(nameof(SelectedBackgroundColor), typeof(Color), typeof(DataGrid), Color.Default);
         public static readonly BindableProperty HeaderRowBackgroundColorProperty = BindableProperty.Create(nameof(HeaderRowBackgroundColor), typeof(Color), typeof(DataGrid), Color.Default);
         public static readonly BindableProperty GridSeparatorVisibilityProperty = BindableProperty.Create(nameof(GridSeparatorVisibility), typeof(GridSeparatorVisibility), typeof(DataGrid), GridSeparatorVisibility.All);
@@ -42,7 +43,7 @@ namespace UXDivers.Grial
 
         public DataGrid()
         {
-            _list = new ListView { RowHeight = RowHeight, ItemTemplate = new DataTemplate(() => new ViewCell { View = Row() }) };
+            _list = new ListView { RowHeight = RowHeight, SelectionMode = ListViewSelectionMode.None, ItemTemplate = new DataTemplate(() => new ViewCell { View = Row() }) };
             Content = _list;
         }
 
