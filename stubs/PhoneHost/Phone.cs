@@ -21,12 +21,16 @@ namespace PhoneHost
         private AlertArguments _alert;
         private Page _shownPage;
         private Page _mainPage;
+        private Application _app;
 
         /// <summary>How long the screen may take to settle after a touch.</summary>
         public TimeSpan SettleTimeout { get; set; } = TimeSpan.FromSeconds(30);
 
         public Phone()
         {
+            // The app runs on a device here, even under a test runner: ReactiveUI's main-thread
+            // scheduler is then the UI thread for every thread, not a per-thread test scheduler.
+            Splat.ModeDetector.OverrideModeDetector(new DeviceMode());
             _ui.Crashed += e =>
             {
                 Console.WriteLine($"[crash] {e.GetType().Name}: {e.Message}");
@@ -48,11 +52,12 @@ namespace PhoneHost
                 DependencyService.Register<ISystemResourcesProvider, SystemResourcesProvider>();
                 MessagingCenter.Subscribe<Page, AlertArguments>(this, Page.AlertSignalName, (page, alert) =>
                 {
+                    if (!Shows(page)) return;
                     _alert = alert;
                     var buttons = string.Join(" / ", new[] { alert.Accept, alert.Cancel }.Where(b => b != null));
                     Console.WriteLine($"[alert] {alert.Title}: {alert.Message} ({buttons})");
                 });
-                Application.SetCurrentApplication(createApp());
+                _app = createApp();
                 return 0;
             });
             Settle();
@@ -60,12 +65,19 @@ namespace PhoneHost
 
         public Page CurrentPage => _ui.Invoke(() => TopPage());
 
+        /// <summary>Whether the page is one of this phone's app (another phone's app may still run beside it).</summary>
+        private bool Shows(Element element)
+        {
+            while (element?.Parent != null) element = element.Parent;
+            return element == _app || _app?.MainPage?.Navigation.ModalStack.Contains(element) == true;
+        }
+
         /// <summary>Runs code of the app's on the UI thread, as the platform would, and waits for the screen.</summary>
         public void Run(Action action) => Touch(action);
 
-        private static Page TopPage()
+        private Page TopPage()
         {
-            var main = Application.Current?.MainPage;
+            var main = _app?.MainPage;
             var page = main?.Navigation.ModalStack.LastOrDefault() ?? main;
             while (page is NavigationPage navigationPage) page = navigationPage.CurrentPage;
             return page;
@@ -80,7 +92,7 @@ namespace PhoneHost
         /// </summary>
         private void ShowAppearing()
         {
-            var main = Application.Current?.MainPage;
+            var main = _app?.MainPage;
             if (main != _mainPage)
             {
                 // A new main page starts with no pages over it, as on a device.
@@ -208,7 +220,7 @@ namespace PhoneHost
         }
 
         private Element Find(Func<Element, bool> match, string what) =>
-            _ui.Invoke(() => Screen(TopPage()).FirstOrDefault(match)) ?? throw new InvalidOperationException($"No {what} on the screen");
+            _ui.Invoke(() => Screen(TopPage()).FirstOrDefault(match)) ?? throw new InvalidOperationException($"No {what} on the screen:\n{Show()}");
 
         /// <summary>What the screen shows: the page's title view, then the page.</summary>
         private static IEnumerable<Element> Screen(Page page)
@@ -299,7 +311,7 @@ namespace PhoneHost
         {
             var page = TopPage();
             if (page.SendBackButtonPressed()) return;
-            var main = Application.Current.MainPage;
+            var main = _app.MainPage;
             if (main.Navigation.ModalStack.Contains(page)) await main.Navigation.PopModalAsync();
             else if (page.Parent is NavigationPage stack && stack.Navigation.NavigationStack.Count > 1) await stack.PopAsync();
         });
@@ -311,6 +323,11 @@ namespace PhoneHost
             if (button != alert.Accept && button != alert.Cancel) throw new InvalidOperationException($"The alert has no '{button}'");
             _alert = null;
             Touch(() => alert.SetResult(button == alert.Accept));
+        }
+
+        private class DeviceMode : Splat.IModeDetector
+        {
+            public bool? InUnitTestRunner() => false;
         }
 
         /// <summary>Counts the app's HTTP requests in flight, so the screen is not shown half loaded.</summary>
