@@ -5,6 +5,8 @@ using Prism.Ioc;
 using Prism.Unity;
 using Quavenor.ViewModels;
 using Quavenor.Views;
+using Quavenor.Views.Reports;
+using Quavenor.ViewModels.Reports;
 using Xamarin.Forms;
 using Xamarin.Forms.Internals;
 
@@ -64,6 +66,12 @@ namespace Quavenor
             containerRegistry.RegisterForNavigation<Tabs, TabsViewModel>();
             containerRegistry.RegisterForNavigation<WhatsNew, WhatsNewViewModel>();
             containerRegistry.RegisterForNavigation<Validate, ValidateViewModel>();
+            containerRegistry.RegisterForNavigation<Views.Reports.Reports, ReportsViewModel>();
+            containerRegistry.RegisterForNavigation<ReportCurrentCensus, ReportCurrentCensusViewModel>("ReportDailyCensus");
+            containerRegistry.RegisterForNavigation<ReportAdmissions, ReportAdmissionsViewModel>();
+            containerRegistry.RegisterForNavigation<ReportDischarges, ReportDischargesViewModel>();
+            containerRegistry.RegisterForNavigation<ReportHospitalTransfers, ReportHospitalTransfersViewModel>();
+            containerRegistry.RegisterForNavigation<Filter, FilterViewModel>();
 
             containerRegistry.RegisterSingleton<IAppCenterService, AppCenterService>();
             containerRegistry.RegisterSingleton<IAuthenticationService, AuthenticationService>();

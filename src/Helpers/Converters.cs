@@ -2,6 +2,7 @@ using System;
 using System.Globalization;
 using Quavenor.Models;
 using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
 
 namespace Quavenor.Helpers.Converters
 {
@@ -86,6 +87,33 @@ namespace Quavenor.Helpers.Converters
     {
         public override object Convert(object value, Type targetType, object parameter, CultureInfo culture) =>
             (value as DashboardFilterItem)?.IsSelected == true ? Resource("InverseTextColor") : Resource("AccentColor");
+    }
+
+    /// <summary>TrueObject or FalseObject by the value; written in XAML as a markup extension.</summary>
+    public class BoolToStringConverter : OneWayConverter, IMarkupExtension<IValueConverter>
+    {
+        public object TrueObject { get; set; }
+        public object FalseObject { get; set; }
+
+        public override object Convert(object value, Type targetType, object parameter, CultureInfo culture) =>
+            value is true ? TrueObject : FalseObject;
+
+        public IValueConverter ProvideValue(IServiceProvider serviceProvider) => this;
+
+        object IMarkupExtension.ProvideValue(IServiceProvider serviceProvider) => this;
+    }
+
+    /// <summary>The value, or FallbackObject where it is null or empty.</summary>
+    public class IsNullOrEmptyFallbackConverter : OneWayConverter, IMarkupExtension<IValueConverter>
+    {
+        public object FallbackObject { get; set; }
+
+        public override object Convert(object value, Type targetType, object parameter, CultureInfo culture) =>
+            string.IsNullOrEmpty(value?.ToString()) ? FallbackObject : value;
+
+        public IValueConverter ProvideValue(IServiceProvider serviceProvider) => this;
+
+        object IMarkupExtension.ProvideValue(IServiceProvider serviceProvider) => this;
     }
 
     public class UpperConverter : OneWayConverter

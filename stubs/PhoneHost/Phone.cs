@@ -177,7 +177,8 @@ namespace PhoneHost
         private static string Describe(Element element) => element switch
         {
             Microcharts.Forms.ChartView chart => chart.Chart == null ? null
-                : "[chart] " + string.Join(", ", chart.Chart.Entries.Select(e => e.Value.ToString(System.Globalization.CultureInfo.InvariantCulture))),
+                : "[chart] " + string.Join(", ", chart.Chart.Entries.Select(e => chart.Chart is Microcharts.RadialGaugeChart
+                    ? $"{e.Label} {e.ValueLabel}" : e.Value.ToString(System.Globalization.CultureInfo.InvariantCulture))),
             WebView web => HtmlText((web.Source as HtmlWebViewSource)?.Html),
             ViewCell cell => string.Join(" | ", Visible(cell.View).Select(Describe).Where(line => line != null)),
             TextCell cell => cell.Text,
@@ -255,8 +256,8 @@ namespace PhoneHost
             if (element is Button button) return () => ((IButtonController)button).SendClicked();
             for (var current = element; current != null && !(current is Page); current = current.Parent)
             {
-                if (current is View view && view.GestureRecognizers.OfType<TapGestureRecognizer>().FirstOrDefault() is TapGestureRecognizer tap)
-                    return () => SendTapped(tap, view);
+                if (current is View view && view.GestureRecognizers.OfType<TapGestureRecognizer>().ToList() is var taps && taps.Count > 0)
+                    return () => taps.ForEach(tap => SendTapped(tap, view));
             }
             return null;
         }

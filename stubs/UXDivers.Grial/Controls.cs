@@ -147,6 +147,25 @@ namespace UXDivers.Grial
         public double ItemSize { get => (double)GetValue(ItemSizeProperty); set => SetValue(ItemSizeProperty, value); }
     }
 
+    /// <summary>Items one after another, wrapping to the next line where the width ends.</summary>
+    public class WrapPanel : StackLayout
+    {
+        public static readonly BindableProperty ItemsSourceProperty = BindableProperty.Create(nameof(ItemsSource), typeof(IEnumerable), typeof(WrapPanel), null,
+            propertyChanged: (b, o, n) => ((WrapPanel)b)._items.SetItems((IEnumerable)n));
+        public static readonly BindableProperty ItemTemplateProperty = BindableProperty.Create(nameof(ItemTemplate), typeof(DataTemplate), typeof(WrapPanel), null,
+            propertyChanged: (b, o, n) => { ((WrapPanel)b)._items.ItemTemplate = (DataTemplate)n; ((WrapPanel)b)._items.Build(); });
+
+        private readonly ItemViews _items;
+
+        public WrapPanel()
+        {
+            _items = new ItemViews(this, (view, index) => { });
+        }
+
+        public IEnumerable ItemsSource { get => (IEnumerable)GetValue(ItemsSourceProperty); set => SetValue(ItemsSourceProperty, value); }
+        public DataTemplate ItemTemplate { get => (DataTemplate)GetValue(ItemTemplateProperty); set => SetValue(ItemTemplateProperty, value); }
+    }
+
     /// <summary>One tab: its strip text and icon, and the view it shows.</summary>
     [ContentProperty(nameof(Content))]
     public class TabItem : BindableObject

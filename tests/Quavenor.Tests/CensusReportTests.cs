@@ -1,0 +1,123 @@
+using Xunit;
+
+namespace Quavenor.Tests
+{
+    public class CensusReportTests
+    {
+        private const string FilterIcon = "\uF236";
+        private const string CloseFilter = "\uF156";
+
+        private static PhoneHost.Phone OpenReport(string module, string report)
+        {
+            var phone = AppOnPhone.SignedIn();
+            phone.Tap("Reports");
+            phone.Tap(module);
+            phone.Tap(report);
+            return phone;
+        }
+
+        /// <summary>Opens the Filter on the report, picks the facility and range, and applies them.</summary>
+        private static string Filter(PhoneHost.Phone phone, string facility, string range)
+        {
+            phone.Tap(FilterIcon);
+            if (facility != null) phone.Pick("Cedar Grove", facility);
+            phone.Tap(range);
+            phone.Tap("APPLY");
+            return phone.Show();
+        }
+
+        [Theory]
+        [InlineData(AppOnPhone.Manager, "Staffing", "No Modules")]
+        [InlineData(AppOnPhone.Clinician, "Clinical", "Census")]
+        public void ReportsTabShowsOnlyTheUsersModules(string user, string shown, string hidden)
+        {
+            var phone = AppOnPhone.SignedIn(user);
+
+            phone.Tap("Reports");
+
+            var screen = phone.Show();
+            Assert.Contains(shown, screen);
+            Assert.DoesNotContain(hidden, screen);
+        }
+
+        [Fact]
+        public void CensusModuleListsItsReports()
+        {
+            var phone = AppOnPhone.SignedIn();
+            phone.Tap("Reports");
+
+            phone.Tap("Census");
+
+            var screen = phone.Show();
+            Assert.StartsWith("== Census Reports ==", screen);
+            Assert.Contains("HOSPITAL TRANSFERS", screen);
+            Assert.Contains("DISCHARGES", screen);
+        }
+
+        [Fact]
+        public void DailyCensusShowsTheRingsAndTheResidentsOfAPayer()
+        {
+            var phone = OpenReport("Census", "DAILY CENSUS");
+            Assert.Contains("[chart] Actual 50%", phone.Show());
+
+            phone.Tap("Medicare");
+
+            var screen = phone.Show();
+            Assert.Contains("Dawson, Gloria\nKeller, Harold\nLawson, Kathleen\nRussell, Irene\nMedicaid", screen);
+        }
+
+        [Fact]
+        public void AdmissionsFollowTheFiltersFacilityAndDateRange()
+        {
+            var phone = OpenReport("Census", "ADMISSIONS");
+            Assert.Contains("Sutton, Louis\nNew Admission", phone.Show());
+
+            var yesterday = Filter(phone, null, "Yesterday");
+            var mapleRidgeToday = Filter(phone, "Maple Ridge", "Today");
+
+            Assert.Contains("Lawson, Kathleen\nReadmission\nMedicare A", yesterday);
+            Assert.DoesNotContain("Sutton, Louis", yesterday);
+            Assert.Contains("Baker, Alice\nReadmission", mapleRidgeToday);
+            Assert.Equal("Maple Ridge", App.SelectedFacility);
+        }
+
+        [Fact]
+        public void DischargesShowWhereTheResidentWent()
+        {
+            var phone = OpenReport("Census", "DISCHARGES");
+
+            var screen = Filter(phone, null, "Yesterday");
+
+            Assert.Contains("Turner, Olive", screen);
+            Assert.Contains("Mercy General Hospital", screen);
+        }
+
+        [Fact]
+        public void HospitalTransfersFollowTheFilter()
+        {
+            var phone = OpenReport("Census", "HOSPITAL TRANSFERS");
+            var threeDays = phone.Show();
+
+            var mapleRidge = Filter(phone, "Maple Ridge", "7 Days");
+
+            Assert.Contains("Turner, Olive", threeDays);
+            Assert.Contains("Dawson, Gloria", threeDays);
+            Assert.Contains("Pierce, Clara", mapleRidge);
+            Assert.Contains("St. Luke's Hospital", mapleRidge);
+            Assert.DoesNotContain("Turner, Olive", mapleRidge);
+        }
+
+        [Fact]
+        public void ClosingTheFilterChangesNothing()
+        {
+            var phone = OpenReport("Census", "ADMISSIONS");
+            var before = phone.Show();
+
+            phone.Tap(FilterIcon);
+            phone.Tap("Yesterday");
+            phone.Tap(CloseFilter);
+
+            Assert.Equal(before, phone.Show());
+        }
+    }
+}
