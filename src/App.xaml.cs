@@ -71,7 +71,13 @@ namespace Quavenor
             containerRegistry.RegisterForNavigation<ReportAdmissions, ReportAdmissionsViewModel>();
             containerRegistry.RegisterForNavigation<ReportDischarges, ReportDischargesViewModel>();
             containerRegistry.RegisterForNavigation<ReportHospitalTransfers, ReportHospitalTransfersViewModel>();
+            containerRegistry.RegisterForNavigation<ReportDailyLabor, ReportDailyLaborViewModel>();
+            containerRegistry.RegisterForNavigation<ReportCriticalLabs, ReportCriticalLabsViewModel>();
+            containerRegistry.RegisterForNavigation<ReportAbnormalVitals, ReportAbnormalVitalsViewModel>();
+            containerRegistry.RegisterForNavigation<ReportO2Sats, ReportO2SatsViewModel>();
+            containerRegistry.RegisterForNavigation<ReportTemps, ReportTempsViewModel>();
             containerRegistry.RegisterForNavigation<Filter, FilterViewModel>();
+            containerRegistry.RegisterForNavigation<MultiSelect, MultiSelectViewModel>();
 
             containerRegistry.RegisterSingleton<IAppCenterService, AppCenterService>();
             containerRegistry.RegisterSingleton<IAuthenticationService, AuthenticationService>();

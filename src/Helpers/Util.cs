@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.Linq;
 
 namespace Quavenor.Helpers
@@ -9,6 +10,26 @@ namespace Quavenor.Helpers
 
         /// <summary>A view shows what the view model is not: loaded hides the spinner, and so on.</summary>
         public static bool ViewModelToViewConverterFunc(bool value) => !value;
+
+        /// <summary>A report's date as its month and day, such as "December 12".</summary>
+        public static string GetMonthAndDate(DateTime date) => date.ToString("MMMM d", CultureInfo.InvariantCulture);
+
+        /// <summary>The QuavenorIcons glyph of a vital type, as named in Const.</summary>
+        public static string GetIconForVital(string type)
+        {
+            switch (type)
+            {
+                case Const.Weight: return QuavenorIconsFont.Weight;
+                case Const.PainLevel: return QuavenorIconsFont.PainLevel;
+                case Const.Respiration: return QuavenorIconsFont.Respiration;
+                case Const.BpSystolic: return QuavenorIconsFont.BloodPressure;
+                case Const.Temperature: return QuavenorIconsFont.Temperature;
+                case Const.Pulse: return QuavenorIconsFont.Pulse;
+                case Const.O2Sats: return QuavenorIconsFont.Oxygen;
+                case Const.BloodSugar: return QuavenorIconsFont.BloodSugar;
+                default: return QuavenorIconsFont.Vital;
+            }
+        }
 
         /// <summary>A tile's colour by its place in the list, repeating after six.</summary>
         public static string GetColorByLocation(int index) => TileColors[index % TileColors.Length];

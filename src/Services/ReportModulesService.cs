@@ -1,5 +1,7 @@
 using System.Collections.Generic;
 
+using Quavenor.Helpers;
+
 namespace Quavenor.Services
 {
     /// <summary>
@@ -65,6 +67,8 @@ namespace Quavenor.Services
             Models.ReportTileData CriticalLabs = new Models.ReportTileData("CRITICAL LABS", 0, "\ue91c");
             Models.ReportTileData AbnormalVitals = new Models.ReportTileData("ABNORMAL VITALS", 0, "\ue927");
             Models.ReportTileData HospitalTransfers = new Models.ReportTileData("HOSPITAL TRANSFERS", 0, "\ue91a");
+            Models.ReportTileData O2Sats = new Models.ReportTileData(Const.O2SatsString, 0, QuavenorIconsFont.Oxygen);
+            Models.ReportTileData Temps = new Models.ReportTileData(Const.TempsString, 0, QuavenorIconsFont.Temperature);
             
             switch (module)
             {
@@ -77,7 +81,7 @@ namespace Quavenor.Services
                     reportTileDataList.AddRange(new[] { StaffingSummary });
                     break;
                 case "Clinical":
-                    reportTileDataList.AddRange(new[] { CriticalLabs, AbnormalVitals });
+                    reportTileDataList.AddRange(new[] { CriticalLabs, AbnormalVitals, O2Sats, Temps });
                     break;
             }
             // Colour is chosen by index within this module's list, so the first tile of every

@@ -327,7 +327,7 @@ namespace Quavenor.ViewModels
                     if (FilterItems.Contains(Const.Filter.NoteType.ToString()) &&
                         parameters.ContainsKey("NoteTypesList"))
                     {
-                        var noteTypes = parameters["NoteTypesList"] as MultiSelectItem[];
+                        var noteTypes = parameters["NoteTypesList"] as IEnumerable<MultiSelectItem>;
                         NoteTypesList =  new ObservableCollection<MultiSelectItem>(noteTypes);
                         ShowNoteTypes = true;
                     }
@@ -335,7 +335,7 @@ namespace Quavenor.ViewModels
                     if (FilterItems.Contains(Const.Filter.VitalType.ToString()) &&
                         parameters.ContainsKey("VitalTypesList"))
                     {
-                        var vitalTypes = parameters["VitalTypesList"] as MultiSelectItem[];
+                        var vitalTypes = parameters["VitalTypesList"] as IEnumerable<MultiSelectItem>;
                         VitalTypesList =  new ObservableCollection<MultiSelectItem>(vitalTypes);
                         ShowVitalTypes = true;
                     }

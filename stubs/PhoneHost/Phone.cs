@@ -189,6 +189,7 @@ namespace PhoneHost
             Picker picker => string.IsNullOrEmpty(picker.Title) ? $"({picker.SelectedItem})" : $"({picker.Title}: {picker.SelectedItem})",
             ActivityIndicator indicator => indicator.IsRunning ? "(busy)" : null,
             RefreshView refresh => refresh.IsRefreshing ? "(refreshing)" : null,
+            CheckBox box => box.IsChecked ? "[x]" : "[ ]",
             _ => null,
         };
 
@@ -245,19 +246,29 @@ namespace PhoneHost
             Touch(() => Tappable(element)());
         }
 
+        /// <summary>
+        /// What a tap on the element does: a button clicks, a list row with selection is tapped, and
+        /// otherwise the nearest view with tap gestures gets them, or the nearest row's check box toggles.
+        /// </summary>
         private static Action Tappable(Element element)
         {
-            if (element is Cell cell && cell.Parent is ListView list && list.SelectionMode != ListViewSelectionMode.None)
-            {
-                var items = ((ITemplatedItemsView<Cell>)list).TemplatedItems;
-                var index = items.GetGlobalIndexOfItem(cell.BindingContext);
-                return () => ((IListViewController)list).NotifyRowTapped(index, cell);
-            }
             if (element is Button button) return () => ((IButtonController)button).SendClicked();
+            if (element is Cell cell && cell.Parent is ListView list)
+            {
+                if (list.SelectionMode != ListViewSelectionMode.None)
+                {
+                    var items = ((ITemplatedItemsView<Cell>)list).TemplatedItems;
+                    var index = items.GetGlobalIndexOfItem(cell.BindingContext);
+                    return () => ((IListViewController)list).NotifyRowTapped(index, cell);
+                }
+                element = (cell as ViewCell)?.View;
+            }
             for (var current = element; current != null && !(current is Page); current = current.Parent)
             {
                 if (current is View view && view.GestureRecognizers.OfType<TapGestureRecognizer>().ToList() is var taps && taps.Count > 0)
                     return () => taps.ForEach(tap => SendTapped(tap, view));
+                if (current is Layout<View> row && row.Children.OfType<CheckBox>().FirstOrDefault() is CheckBox box)
+                    return () => box.IsChecked = !box.IsChecked;
             }
             return null;
         }

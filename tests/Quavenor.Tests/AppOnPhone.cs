@@ -90,6 +90,10 @@ namespace Quavenor.Tests
             return phone;
         }
 
+        /// <summary>The screen with icon-font glyphs (private-use characters) left out.</summary>
+        public static string Plain(string screen) =>
+            new string(screen.Where(c => c < '\uE000' || c > '\uF8FF').ToArray());
+
         private static int FreePort()
         {
             var listener = new TcpListener(IPAddress.Loopback, 0);

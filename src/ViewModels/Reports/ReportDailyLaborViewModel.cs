@@ -561,15 +561,15 @@ namespace Quavenor.ViewModels.Reports
         {
             switch(parameters.GetNavigationMode())
             {
-                // A new navigation carries the filter results. A back navigation reloads
-                // everything for the current range.
+                // A new navigation loads everything for the current range. A back navigation
+                // carries the filter results.
                 case NavigationMode.New:
-                    GetParams(parameters);
+                    SubscribeToLoadData();
+                    AppCenterService.TrackEvent("Tabs - Reports - Daily Labor Screen");
                     break;
                 
                 case NavigationMode.Back:
-                    SubscribeToLoadData();
-                    AppCenterService.TrackEvent("Tabs - Reports - Daily Labor Screen");
+                    GetParams(parameters);
                     break;
 
                 default:

@@ -73,10 +73,9 @@ namespace Quavenor.Views.Reports
 				var children = gridLayout.Children.ToList();
 				var firstInnerGrid = (Grid) children[0];
 				var innerChildren = firstInnerGrid.Children.ToList();
-				// Index 1 is the resident name label, assuming the inner grid's first child is the
-				// padded row grid. Any cast or index mismatch throws and the catch drops the
-				// event.
-				var firstLabel = (Label) innerChildren[1];
+				// Index 0 is the resident name label. Any cast or index mismatch throws and the
+				// catch drops the event.
+				var firstLabel = (Label) innerChildren[0];
 
 				resident = firstLabel.Text;
 

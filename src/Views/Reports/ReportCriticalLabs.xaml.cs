@@ -64,11 +64,11 @@ namespace Quavenor.Views.Reports
                 // template nesting.
                 var expander = (Xamarin.CommunityToolkit.UI.Views.Expander)grid.Parent.Parent;
                 // Tap handler sits on the header Grid, whose first child is the inner Grid holding
-                // the name at index 1 and the date at index 2; reordering the header XAML breaks
+                // the name at index 0 and the date at index 1; reordering the header XAML breaks
                 // these casts.
                 var header = (Grid)grid.Children.ToList()[0];
-                var lblFullName = (Label)header.Children.ToList()[1];
-                var lblReportedDate = (Label)header.Children.ToList()[2];
+                var lblFullName = (Label)header.Children.ToList()[0];
+                var lblReportedDate = (Label)header.Children.ToList()[1];
 
                 patientName = lblFullName.Text;
                 reportedtDate = lblReportedDate.Text;

@@ -4,7 +4,6 @@ using Xamarin.Forms.Xaml;
 namespace Quavenor.Views.Templates
 {
     [XamlCompilation(XamlCompilationOptions.Compile)]
-    [XamlFilePath("Views\\Templates\\LabelIconTemplate.xaml")]
     public partial class LabelIconTemplate : ContentView
     {
         public LabelIconTemplate()
