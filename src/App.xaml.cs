@@ -7,6 +7,8 @@ using Quavenor.ViewModels;
 using Quavenor.Views;
 using Quavenor.Views.Reports;
 using Quavenor.ViewModels.Reports;
+using Quavenor.Views.Apps;
+using Quavenor.ViewModels.Apps;
 using Xamarin.Forms;
 using Xamarin.Forms.Internals;
 
@@ -78,6 +80,10 @@ namespace Quavenor
             containerRegistry.RegisterForNavigation<ReportTemps, ReportTempsViewModel>();
             containerRegistry.RegisterForNavigation<Filter, FilterViewModel>();
             containerRegistry.RegisterForNavigation<MultiSelect, MultiSelectViewModel>();
+            containerRegistry.RegisterForNavigation<ResidentDetail, ResidentDetailViewModel>();
+            containerRegistry.RegisterForNavigation<ProgressNoteDetail, ProgressNoteDetailViewModel>();
+            containerRegistry.RegisterForNavigation<AppResidentLookup, AppResidentLookupViewModel>();
+            containerRegistry.RegisterForNavigation<AppProgressNotesLookup, AppProgressNotesLookupViewModel>();
 
             containerRegistry.RegisterSingleton<IAppCenterService, AppCenterService>();
             containerRegistry.RegisterSingleton<IAuthenticationService, AuthenticationService>();
@@ -85,6 +91,7 @@ namespace Quavenor
             containerRegistry.RegisterSingleton<IClinicalService, ClinicalService>();
             containerRegistry.RegisterSingleton<IFacilitiesService, FacilitiesService>();
             containerRegistry.RegisterSingleton<IHttpClientService, HttpClientService>();
+            containerRegistry.RegisterSingleton<IPhoneService, PhoneService>();
             containerRegistry.RegisterSingleton<ILaborService, LaborService>();
             containerRegistry.RegisterSingleton<IReportModulesService, ReportModulesService>();
             containerRegistry.RegisterSingleton<IResidentService, ResidentService>();

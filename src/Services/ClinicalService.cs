@@ -404,9 +404,8 @@ namespace Quavenor.Services
         public void LoadClinicalProgressNotesByEntity(int  entityId, int days)
         {
             ClinicalProgressNotesByEntityLoader.OnNext(true);
-            // Converts the days argument into the hour window sent to the backend. For example,
-            // days = 7 sends 84.
-            var hours = days * 12;
+            // The argument is already the window in hours (24, 72 or 168) and is sent as it is.
+            var hours = days;
             HttpClientService.Rest().GetProgressNotesByEntity(entityId, hours).Subscribe(x =>
             {
                 try

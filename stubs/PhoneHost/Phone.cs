@@ -83,6 +83,8 @@ namespace PhoneHost
             return page;
         }
 
+        private static readonly FieldInfo ItemTapped = typeof(ListView).GetField(nameof(ListView.ItemTapped), BindingFlags.Instance | BindingFlags.NonPublic);
+
         private static readonly PropertyInfo IsPlatformEnabled =
             typeof(VisualElement).GetProperty("IsPlatformEnabled", BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
 
@@ -169,10 +171,11 @@ namespace PhoneHost
 
         private static string ToolbarText(ToolbarItem item) => item.Text ?? (item.IconImageSource as FontImageSource)?.Glyph;
 
-        /// <summary>HTML as the text it shows: tags dropped, a block's end a line break.</summary>
+        /// <summary>HTML as the text it shows: bold as *bold*, a block's end a line break, other tags dropped.</summary>
         private static string HtmlText(string html) => html == null ? null : System.Net.WebUtility.HtmlDecode(
             System.Text.RegularExpressions.Regex.Replace(
-                System.Text.RegularExpressions.Regex.Replace(html, "</(h[1-6]|p|li|div)>|<br ?/?>", "\n"), "<[^>]+>", "")).Trim();
+                System.Text.RegularExpressions.Regex.Replace(
+                    System.Text.RegularExpressions.Regex.Replace(html, "</?b>", "*"), "</(h[1-6]|p|li|div)>|<br ?/?>", "\n"), "<[^>]+>", "")).Trim();
 
         private static string Describe(Element element) => element switch
         {
@@ -201,24 +204,28 @@ namespace PhoneHost
         /// <summary>
         /// Waits until the UI thread is idle, no request is in flight and no busy indicator shows.
         /// </summary>
-        public void Settle()
+        public void Settle() => Settle(TimeSpan.FromMilliseconds(200));
+
+        /// <summary>As Settle, with the UI thread quiet for at least the given time.</summary>
+        private void Settle(TimeSpan quiet)
         {
-            var deadline = DateTime.UtcNow + SettleTimeout;
+            var start = DateTime.UtcNow;
+            var deadline = start + SettleTimeout;
             while (DateTime.UtcNow < deadline)
             {
                 Thread.Sleep(50);
                 if (!_ui.IsIdle || Volatile.Read(ref _httpInFlight) > 0) continue;
-                if (DateTime.UtcNow - _ui.LastWork < TimeSpan.FromMilliseconds(200)) continue;
+                if (DateTime.UtcNow - _ui.LastWork < TimeSpan.FromMilliseconds(200) || DateTime.UtcNow - start < quiet) continue;
                 var page = TopPage();
                 if (_alert == null && page != null && _ui.Invoke(() => Busy(page))) continue;
                 return;
             }
         }
 
-        private void Touch(Action action)
+        private void Touch(Action action, double quietSeconds = 0)
         {
             _ui.Invoke(() => { action(); return 0; });
-            Settle();
+            Settle(TimeSpan.FromSeconds(Math.Max(0.2, quietSeconds)));
         }
 
         private Element Find(Func<Element, bool> match, string what) =>
@@ -247,7 +254,8 @@ namespace PhoneHost
         }
 
         /// <summary>
-        /// What a tap on the element does: a button clicks, a list row with selection is tapped, and
+        /// What a tap on the element does: a button clicks, a row of a list that selects rows or
+        /// listens for row taps is tapped, and
         /// otherwise the nearest view with tap gestures gets them, or the nearest row's check box toggles.
         /// </summary>
         private static Action Tappable(Element element)
@@ -255,7 +263,7 @@ namespace PhoneHost
             if (element is Button button) return () => ((IButtonController)button).SendClicked();
             if (element is Cell cell && cell.Parent is ListView list)
             {
-                if (list.SelectionMode != ListViewSelectionMode.None)
+                if (list.SelectionMode != ListViewSelectionMode.None || ItemTapped.GetValue(list) != null)
                 {
                     var items = ((ITemplatedItemsView<Cell>)list).TemplatedItems;
                     var index = items.GetGlobalIndexOfItem(cell.BindingContext);
@@ -277,7 +285,10 @@ namespace PhoneHost
             typeof(TapGestureRecognizer).GetMethod("SendTapped", BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public)
                 .Invoke(tap, new object[] { view });
 
-        /// <summary>Types into the entry or search bar with that placeholder or name, then presses enter.</summary>
+        /// <summary>
+        /// Types into the entry or search bar with that placeholder or name, then presses enter, and
+        /// pauses as a user would, so a search that waits for a pause in typing runs.
+        /// </summary>
         public void Type(string field, string text)
         {
             var element = Find(e => (e is Entry entry && entry.Placeholder == field) || (e is SearchBar bar && bar.Placeholder == field)
@@ -287,7 +298,7 @@ namespace PhoneHost
                 ((InputView)element).Text = text;
                 if (element is Entry entry) ((IEntryController)entry).SendCompleted();
                 if (element is SearchBar bar) ((ISearchBarController)bar).OnSearchButtonPressed();
-            });
+            }, 1.2);
         }
 
         /// <summary>Picks the item in the picker with that title or shown value.</summary>

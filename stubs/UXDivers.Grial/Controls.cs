@@ -21,6 +21,9 @@ namespace UXDivers.Grial
         public bool HasShadow { get => (bool)GetValue(HasShadowProperty); set => SetValue(HasShadowProperty, value); }
     }
 
+    /// <summary>A small count or tag in a bubble.</summary>
+    public class Badge : Label { }
+
     /// <summary>The backdrop under a navigation bar.</summary>
     public class GrialNavigationBar : BoxView
     {

@@ -32,6 +32,18 @@ namespace UXDivers.Grial
         }
     }
 
+    /// <summary>A text by its key from the app's resources (where the app keeps its strings); the key if there is none.</summary>
+    [ContentProperty(nameof(Key))]
+    public class Translate : IMarkupExtension<string>
+    {
+        public string Key { get; set; }
+
+        public string ProvideValue(IServiceProvider serviceProvider) =>
+            Application.Current?.Resources.TryGetValue(Key, out var text) == true ? text as string : Key;
+
+        object IMarkupExtension.ProvideValue(IServiceProvider serviceProvider) => ProvideValue(serviceProvider);
+    }
+
     public class OnOrientationDouble : OnOrientation<double> { }
 
     public class OnOrientationInt : OnOrientation<int> { }

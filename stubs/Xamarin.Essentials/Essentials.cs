@@ -9,6 +9,8 @@ namespace Xamarin.Essentials
         public static void BeginInvokeOnMainThread(Action action) => Xamarin.Forms.Device.BeginInvokeOnMainThread(action);
     }
 
+    public class FeatureNotSupportedException : NotSupportedException { }
+
     public static class PhoneDialer
     {
         public static void Open(string number) => Console.WriteLine($"[dialer] {number}");

@@ -1,6 +1,7 @@
 using Quavenor.Rest.Dto;
 using Quavenor.ViewModels.Apps;
 using ReactiveUI;
+using ReactiveUI.XamForms;
 using System;
 using System.Reactive.Disposables;
 using Quavenor.Helpers;

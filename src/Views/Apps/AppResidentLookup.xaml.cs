@@ -7,6 +7,7 @@ using Microsoft.AppCenter.Crashes;
 using Quavenor.ViewModels.Apps;
 
 using ReactiveUI;
+using ReactiveUI.XamForms;
 using Quavenor.Helpers;
 using Quavenor.Rest.Dto;
 using Xamarin.Forms;

@@ -1,4 +1,3 @@
-using FFImageLoading.Transformations;
 using Quavenor.ViewModels.Templates;
 using ReactiveUI.XamForms;
 using Rg.Plugins.Popup.Pages;
