@@ -90,6 +90,14 @@ namespace Quavenor.Tests
             return phone;
         }
 
+        /// <summary>Signs in as the manager, then taps through the screens, e.g. "Reports", "Census", "ADMISSIONS".</summary>
+        public static Phone Open(params string[] taps)
+        {
+            var phone = SignedIn();
+            foreach (var tap in taps) phone.Tap(tap);
+            return phone;
+        }
+
         /// <summary>The screen with icon-font glyphs (private-use characters) left out.</summary>
         public static string Plain(string screen) =>
             new string(screen.Where(c => c < '\uE000' || c > '\uF8FF').ToArray());

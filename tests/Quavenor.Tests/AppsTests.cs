@@ -6,18 +6,11 @@ namespace Quavenor.Tests
 {
     public class AppsTests
     {
-        private static PhoneHost.Phone OpenApp(string app)
-        {
-            var phone = AppOnPhone.SignedIn();
-            phone.Tap("Apps");
-            phone.Tap(app);
-            return phone;
-        }
 
         [Fact]
         public void ResidentLookupSearchNarrowsTheList()
         {
-            var phone = OpenApp("RESIDENT LOOKUP");
+            var phone = AppOnPhone.Open("Apps", "RESIDENT LOOKUP");
             Assert.Contains("Carter, Dennis", phone.Show());
 
             phone.Type("Search residents", "bak");
@@ -30,7 +23,7 @@ namespace Quavenor.Tests
         [Fact]
         public void ResidentDetailShowsTheResidentsDemographicsVitalsLabsAndNotes()
         {
-            var phone = OpenApp("RESIDENT LOOKUP");
+            var phone = AppOnPhone.Open("Apps", "RESIDENT LOOKUP");
             phone.Tap("Baker, Alice");
             phone.Tap("Current Vitals");
             phone.Tap("Labs - Last 7D");
@@ -50,7 +43,7 @@ namespace Quavenor.Tests
         [Fact]
         public void ResidentDetailCallsThePhysicianAndOpensANote()
         {
-            var phone = OpenApp("RESIDENT LOOKUP");
+            var phone = AppOnPhone.Open("Apps", "RESIDENT LOOKUP");
             phone.Tap("Baker, Alice");
             var output = Console.Out;
             var dialed = new StringWriter();
@@ -75,10 +68,7 @@ namespace Quavenor.Tests
         [Fact]
         public void AReportRowOpensItsResident()
         {
-            var phone = AppOnPhone.SignedIn();
-            phone.Tap("Reports");
-            phone.Tap("Census");
-            phone.Tap("HOSPITAL TRANSFERS");
+            var phone = AppOnPhone.Open("Reports", "Census", "HOSPITAL TRANSFERS");
 
             phone.Tap("Turner, Olive");
 
@@ -91,7 +81,7 @@ namespace Quavenor.Tests
         [Fact]
         public void ProgressNotesFollowTheWindowTheKeywordsAndTheNoteTypes()
         {
-            var phone = OpenApp("PROGRESS NOTES LOOKUP");
+            var phone = AppOnPhone.Open("Apps", "PROGRESS NOTES LOOKUP");
             var day = phone.Show();
 
             phone.Tap("\uF236");
@@ -118,7 +108,7 @@ namespace Quavenor.Tests
         [Fact]
         public void AKeywordNarrowsTheNotesAndOpensTheNoteWithItInBold()
         {
-            var phone = OpenApp("PROGRESS NOTES LOOKUP");
+            var phone = AppOnPhone.Open("Apps", "PROGRESS NOTES LOOKUP");
 
             phone.Type("Search keywords", "fall");
             phone.Tap("fall");

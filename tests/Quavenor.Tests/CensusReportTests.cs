@@ -7,14 +7,6 @@ namespace Quavenor.Tests
         private const string FilterIcon = "\uF236";
         private const string CloseFilter = "\uF156";
 
-        private static PhoneHost.Phone OpenReport(string module, string report)
-        {
-            var phone = AppOnPhone.SignedIn();
-            phone.Tap("Reports");
-            phone.Tap(module);
-            phone.Tap(report);
-            return phone;
-        }
 
         /// <summary>Opens the Filter on the report, picks the facility and range, and applies them.</summary>
         private static string Filter(PhoneHost.Phone phone, string facility, string range)
@@ -43,10 +35,7 @@ namespace Quavenor.Tests
         [Fact]
         public void CensusModuleListsItsReports()
         {
-            var phone = AppOnPhone.SignedIn();
-            phone.Tap("Reports");
-
-            phone.Tap("Census");
+            var phone = AppOnPhone.Open("Reports", "Census");
 
             var screen = phone.Show();
             Assert.StartsWith("== Census Reports ==", screen);
@@ -57,7 +46,7 @@ namespace Quavenor.Tests
         [Fact]
         public void DailyCensusShowsTheRingsAndTheResidentsOfAPayer()
         {
-            var phone = OpenReport("Census", "DAILY CENSUS");
+            var phone = AppOnPhone.Open("Reports", "Census", "DAILY CENSUS");
             Assert.Contains("[chart] Actual 50%", phone.Show());
 
             phone.Tap("Medicare");
@@ -69,7 +58,7 @@ namespace Quavenor.Tests
         [Fact]
         public void AdmissionsFollowTheFiltersFacilityAndDateRange()
         {
-            var phone = OpenReport("Census", "ADMISSIONS");
+            var phone = AppOnPhone.Open("Reports", "Census", "ADMISSIONS");
             Assert.Contains("Sutton, Louis\nNew Admission", phone.Show());
 
             var yesterday = Filter(phone, null, "Yesterday");
@@ -84,7 +73,7 @@ namespace Quavenor.Tests
         [Fact]
         public void DischargesShowWhereTheResidentWent()
         {
-            var phone = OpenReport("Census", "DISCHARGES");
+            var phone = AppOnPhone.Open("Reports", "Census", "DISCHARGES");
 
             var screen = Filter(phone, null, "Yesterday");
 
@@ -95,7 +84,7 @@ namespace Quavenor.Tests
         [Fact]
         public void HospitalTransfersFollowTheFilter()
         {
-            var phone = OpenReport("Census", "HOSPITAL TRANSFERS");
+            var phone = AppOnPhone.Open("Reports", "Census", "HOSPITAL TRANSFERS");
             var threeDays = phone.Show();
 
             var mapleRidge = Filter(phone, "Maple Ridge", "7 Days");
@@ -110,7 +99,7 @@ namespace Quavenor.Tests
         [Fact]
         public void ClosingTheFilterChangesNothing()
         {
-            var phone = OpenReport("Census", "ADMISSIONS");
+            var phone = AppOnPhone.Open("Reports", "Census", "ADMISSIONS");
             var before = phone.Show();
 
             phone.Tap(FilterIcon);

@@ -4,19 +4,11 @@ namespace Quavenor.Tests
 {
     public class ClinicalAndStaffingReportTests
     {
-        private static PhoneHost.Phone OpenReport(string module, string report)
-        {
-            var phone = AppOnPhone.SignedIn();
-            phone.Tap("Reports");
-            phone.Tap(module);
-            phone.Tap(report);
-            return phone;
-        }
 
         [Fact]
         public void DailyLaborLoadsOnFirstOpenWithGroupsCategoriesAndEmployees()
         {
-            var phone = OpenReport("Staffing", "DAILY LABOR");
+            var phone = AppOnPhone.Open("Reports", "Staffing", "DAILY LABOR");
             var screen = AppOnPhone.Plain(phone.Show());
             Assert.Contains("HPPD\n5.41\nOvertime\n5.9%\nAgency\n0%", screen);
             Assert.Contains("NURSING", screen);
@@ -29,7 +21,7 @@ namespace Quavenor.Tests
         [Fact]
         public void CriticalLabsListTheFacilitysOrders()
         {
-            var screen = OpenReport("Clinical", "CRITICAL LABS").Show();
+            var screen = AppOnPhone.Open("Reports", "Clinical", "CRITICAL LABS").Show();
 
             Assert.Contains("7 Days\nBaker, Alice", screen);
             Assert.Contains("Carter, Dennis", screen);
@@ -38,7 +30,7 @@ namespace Quavenor.Tests
         [Fact]
         public void VitalTypesChosenInMultiSelectNarrowAbnormalVitals()
         {
-            var phone = OpenReport("Clinical", "ABNORMAL VITALS");
+            var phone = AppOnPhone.Open("Reports", "Clinical", "ABNORMAL VITALS");
             Assert.Contains("Irwin, Bernard", phone.Show());
 
             phone.Tap("\uF236");
@@ -57,7 +49,7 @@ namespace Quavenor.Tests
         [Fact]
         public void O2SatsSplitResidentsNotTakenFromThoseWithAChange()
         {
-            var screen = AppOnPhone.Plain(OpenReport("Clinical", "O2 SATS").Show());
+            var screen = AppOnPhone.Plain(AppOnPhone.Open("Reports", "Clinical", "O2 SATS").Show());
 
             Assert.Contains("yesterday\n\nEllis, James\n0\nJensen, Edith\n0\nResidents with greater than 1% Sat Change\n\nBaker, Alice\n95", screen);
         }
@@ -65,7 +57,7 @@ namespace Quavenor.Tests
         [Fact]
         public void TempsSplitResidentsWithoutATempFromThoseRunningHigh()
         {
-            var screen = AppOnPhone.Plain(OpenReport("Clinical", "TEMPS").Show());
+            var screen = AppOnPhone.Plain(AppOnPhone.Open("Reports", "Clinical", "TEMPS").Show());
 
             Assert.Contains("26 hours\n\nCarter, Dennis\nKeller, Harold\nSutton, Louis\nResidents with temps at or over 99\n\nBaker, Alice", screen);
         }
