@@ -63,8 +63,6 @@ namespace PhoneHost
             Settle();
         }
 
-        public Page CurrentPage => _ui.Invoke(() => TopPage());
-
         /// <summary>Whether the page is one of this phone's app (another phone's app may still run beside it).</summary>
         private bool Shows(Element element)
         {

@@ -33,14 +33,8 @@ namespace Prism.Ioc
     {
         public static T Resolve<T>(this IContainerProvider provider) => (T)provider.Resolve(typeof(T));
 
-        public static IContainerRegistry Register<TFrom, TTo>(this IContainerRegistry registry) where TTo : TFrom =>
-            registry.Register(typeof(TFrom), typeof(TTo));
-
         public static IContainerRegistry RegisterSingleton<TFrom, TTo>(this IContainerRegistry registry) where TTo : TFrom =>
             registry.RegisterSingleton(typeof(TFrom), typeof(TTo));
-
-        public static IContainerRegistry RegisterInstance<T>(this IContainerRegistry registry, T instance) =>
-            registry.RegisterInstance(typeof(T), instance);
 
         public static void RegisterForNavigation<TView>(this IContainerRegistry registry, string name = null) where TView : Page =>
             registry.RegisterForNavigation(typeof(TView), null, name);
