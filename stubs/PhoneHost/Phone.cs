@@ -104,15 +104,20 @@ namespace PhoneHost
                     if (!(bool)IsPlatformEnabled.GetValue(shown)) IsPlatformEnabled.SetValue(shown, true);
             var page = TopPage();
             if (page == _shownPage) return;
+            if (_shownPage != null) Leaving?.Invoke(Text(_shownPage));
             _shownPage?.SendDisappearing();
             _shownPage = page;
             page?.SendAppearing();
         }
 
+        /// <summary>Raised with the screen of the page the phone stops showing, as it last showed.</summary>
+        public event Action<string> Leaving;
+
         /// <summary>The current screen, as the lines it shows.</summary>
-        public string Show() => _ui.Invoke(() =>
+        public string Show() => _ui.Invoke(() => Text(TopPage()));
+
+        private string Text(Page page)
         {
-            var page = TopPage();
             var text = new StringBuilder();
             text.AppendLine($"== {page?.Title ?? page?.GetType().Name} ==");
             if (page == null) return text.ToString();
@@ -121,7 +126,7 @@ namespace PhoneHost
             foreach (var item in page.ToolbarItems) text.AppendLine($"[{ToolbarText(item)}]");
             foreach (var line in Lines(page)) text.AppendLine(line);
             return text.ToString();
-        });
+        }
 
         private IEnumerable<string> Lines(Element root) =>
             Visible(root).Select(Describe).Where(line => line != null);

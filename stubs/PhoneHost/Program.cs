@@ -10,7 +10,12 @@ namespace PhoneHost
         public static void Main()
         {
             var phone = new Phone();
+            // A screen the app leaves by itself while it starts (Sign In, when a fingerprint
+            // signs in at once) prints before the one it opens.
+            Action<string> left = Console.Write;
+            phone.Leaving += left;
             phone.Start(() => new App(new PhoneInitializer()));
+            phone.Leaving -= left;
             Console.Write(phone.Show());
             string line;
             while ((line = Console.ReadLine()) != null && line.Trim() != "quit")

@@ -1,5 +1,7 @@
-// Stand-in for Plugin.Fingerprint (not served). The reader is a device: Current answers "not
-// available" unless the phone stand-in or a test's own call puts another IFingerprint there.
+// Stand-in for Plugin.Fingerprint (not served). The reader is a device: the FINGERPRINT setting,
+// read each time the app asks, says what it is. Unset: no sensor ("not available"); "accept": a
+// sensor that accepts the finger; "refuse": a sensor that refuses it.
+using System;
 using System.Threading.Tasks;
 using Plugin.Fingerprint.Abstractions;
 
@@ -33,14 +35,17 @@ namespace Plugin.Fingerprint
 {
     public static class CrossFingerprint
     {
-        public static IFingerprint Current { get; set; } = new NoReader();
+        public static IFingerprint Current { get; } = new Reader();
 
-        private class NoReader : IFingerprint
+        private class Reader : IFingerprint
         {
-            public Task<bool> IsAvailableAsync(bool allowAlternativeAuthentication = false) => Task.FromResult(false);
+            private static string Setting => Environment.GetEnvironmentVariable("FINGERPRINT");
+
+            public Task<bool> IsAvailableAsync(bool allowAlternativeAuthentication = false) =>
+                Task.FromResult(Setting == "accept" || Setting == "refuse");
 
             public Task<FingerprintAuthenticationResult> AuthenticateAsync(AuthenticationRequestConfiguration authRequestConfig) =>
-                Task.FromResult(new FingerprintAuthenticationResult());
+                Task.FromResult(new FingerprintAuthenticationResult { Authenticated = Setting == "accept" });
         }
     }
 }

@@ -11,7 +11,7 @@ namespace Quavenor.Tests
             var phone = AppOnPhone.Open("Reports", "Staffing", "DAILY LABOR");
             var screen = AppOnPhone.Plain(phone.Show());
             Assert.Contains("HPPD\n5.41\nOvertime\n5.9%\nAgency\n0%", screen);
-            Assert.Contains("NURSING", screen);
+            Assert.Contains("NURSING\n[3.78]", screen);
 
             phone.Tap("RN");
 

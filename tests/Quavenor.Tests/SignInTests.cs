@@ -1,7 +1,4 @@
 using System;
-using System.Threading.Tasks;
-using Plugin.Fingerprint;
-using Plugin.Fingerprint.Abstractions;
 using Xunit;
 
 namespace Quavenor.Tests
@@ -68,26 +65,31 @@ namespace Quavenor.Tests
         [Fact]
         public void FingerprintThatAcceptsSignsInAtOnce()
         {
-            var device = CrossFingerprint.Current;
-            CrossFingerprint.Current = new Sensor();
+            var screen = StartWithSensor("accept");
+
+            Assert.StartsWith("== Tabs ==", screen);
+        }
+
+        [Fact]
+        public void FingerprintThatRefusesStaysOnSignInWithoutBusyIndicator()
+        {
+            var screen = StartWithSensor("refuse");
+
+            Assert.StartsWith("== SignIn ==", screen);
+            Assert.DoesNotContain("(busy)", screen);
+        }
+
+        private static string StartWithSensor(string sensor)
+        {
+            Environment.SetEnvironmentVariable("FINGERPRINT", sensor);
             try
             {
-                var phone = AppOnPhone.Start();
-
-                Assert.StartsWith("== Tabs ==", phone.Show());
+                return AppOnPhone.Start().Show();
             }
             finally
             {
-                CrossFingerprint.Current = device;
+                Environment.SetEnvironmentVariable("FINGERPRINT", null);
             }
-        }
-
-        private class Sensor : IFingerprint
-        {
-            public Task<bool> IsAvailableAsync(bool allowAlternativeAuthentication = false) => Task.FromResult(true);
-
-            public Task<FingerprintAuthenticationResult> AuthenticateAsync(AuthenticationRequestConfiguration authRequestConfig) =>
-                Task.FromResult(new FingerprintAuthenticationResult { Authenticated = true });
         }
     }
 }

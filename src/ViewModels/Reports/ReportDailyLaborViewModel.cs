@@ -481,11 +481,11 @@ namespace Quavenor.ViewModels.Reports
                                     .Select(x => new LaborReportingCategoryItem(cat,catSortOrder, employeeList, catProdHppd, catVarProdHppd)));
                             }
 
-                            // The group totals add up the already rounded category values. A group
-                            // total can therefore differ slightly from rounding the raw employee
-                            // sum.
-                            var prodHppd = employeeCatList.Select(x => x.ProductiveHppd)
-                                .Sum();
+                            // The group totals add up the already rounded category values, and the
+                            // HPPD total is rounded again to their two places. A group total can
+                            // therefore differ slightly from rounding the raw employee sum.
+                            var prodHppd = Math.Round(employeeCatList.Select(x => x.ProductiveHppd)
+                                .Sum(), 2);
                             
                             var varHppd = employeeCatList.Select(x => 
                                 x.VarianceFromBudgetProductiveHppd)
