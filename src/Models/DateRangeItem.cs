@@ -36,16 +36,15 @@ namespace Quavenor.Models
 		}
 
 		/// <summary>
-		/// "Today" and the default start at midnight, while "3 Days" and "7 Days" count back from
-		/// the current time.
+		/// "Today" and the default start at midnight, while "24 Hours", "3 Days" and "7 Days" count
+		/// back from the current time.
 		/// </summary>
 		private static DateTime SetStartDate(string name)
 		{
 			// The match is exact and case-sensitive; an unknown name falls back to today.
 			switch (name) {
 				case "24 Hours":
-					// Runs from yesterday's midnight to now, which can be nearly 48 hours, not 24.
-					return DateTime.Today.AddDays(-1);
+					return DateTime.Now.AddDays(-1);
 				case "3 Days":
 					return DateTime.Now.AddDays(-3);
 				case "7 Days":

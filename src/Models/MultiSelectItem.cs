@@ -1,3 +1,4 @@
+using ReactiveUI;
 using ReactiveUI.Fody.Helpers;
 
 using Quavenor.Rest.Dto;
@@ -8,7 +9,7 @@ namespace Quavenor.Models
 	/// <summary>
 	/// Checklist entry; the single-argument constructor starts it checked.
 	/// </summary>
-	public class MultiSelectItem 
+	public class MultiSelectItem : ReactiveObject
 	{
 		public MultiSelectItem(string text)
 		{

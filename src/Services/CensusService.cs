@@ -95,10 +95,10 @@ namespace Quavenor.Services
         /// </summary>
         public void ClearItems()
         {
-            // ClearItems resets only five of the seven streams. AdmissionsByResident and
-            // DischargesByResident items, errors and loaders keep their last values here.
             CensusSummaryItems.OnNext(null);
             CensusByResidentItems.OnNext(null);
+            AdmissionsByResidentItems.OnNext(null);
+            DischargesByResidentItems.OnNext(null);
             CensusByPayerItems.OnNext(null);
             CensusTrendItems.OnNext(null);
             // Hospital transfers use a plain Subject, so this null reaches only current
@@ -107,11 +107,15 @@ namespace Quavenor.Services
             HospitalTransfersItems.OnNext(null);
             CensusSummaryError.OnNext(null);
             CensusByResidentError.OnNext(null);
+            AdmissionsByResidentError.OnNext(null);
+            DischargesByResidentError.OnNext(null);
             CensusByPayerError.OnNext(null);
             CensusTrendError.OnNext(null);
             HospitalTransfersError.OnNext(null);
             CensusSummaryLoader.OnNext(true);
             CensusByResidentLoader.OnNext(true);
+            AdmissionsByResidentLoader.OnNext(true);
+            DischargesByResidentLoader.OnNext(true);
             CensusByPayerLoader.OnNext(true);
             CensusTrendLoader.OnNext(true);
             HospitalTransfersLoader.OnNext(true);
@@ -122,8 +126,8 @@ namespace Quavenor.Services
             CensusSummaryLoader.OnNext(true);
 
             // The error handler passed to Subscribe covers failures raised by the observable
-            // itself, such as network faults. In that path the error stream is set but the loader
-            // is never set back to false, so the spinner keeps showing.
+            // itself, such as network faults. It sets the error stream and sets the loader back
+            // to false, so the spinner stops there too.
             HttpClientService.Rest().GetCensusSummary(startDate, endDate).Subscribe(x =>
             {
                 // The try/catch covers only ApiException raised while handling the response. Any
@@ -153,9 +157,9 @@ namespace Quavenor.Services
                 }
 
                 // The loader is set to false on both the success and the error path, so the
-                // spinner clears either way. The stream-level onError path is the only exception.
+                // spinner clears either way. The stream-level onError path does the same.
                 CensusSummaryLoader.OnNext(false);
-            }, CensusSummaryErrorState);
+            }, e => { CensusSummaryErrorState(e); CensusSummaryLoader.OnNext(false); });
         }
         public void LoadCensusByResidents(DateTime startDate, DateTime endDate)
         {
@@ -185,7 +189,7 @@ namespace Quavenor.Services
                 }
 
                 CensusByResidentLoader.OnNext(false);
-            }, CensusByResidentErrorState);
+            }, e => { CensusByResidentErrorState(e); CensusByResidentLoader.OnNext(false); });
         }
         public void LoadAdmissionsByResidents(DateTime startDate, DateTime endDate)
         {
@@ -215,7 +219,7 @@ namespace Quavenor.Services
                 }
 
                 AdmissionsByResidentLoader.OnNext(false);
-            }, AdmissionsByResidentErrorState);
+            }, e => { AdmissionsByResidentErrorState(e); AdmissionsByResidentLoader.OnNext(false); });
         }
         public void LoadDischargesByResidents(DateTime startDate, DateTime endDate)
         {
@@ -244,7 +248,7 @@ namespace Quavenor.Services
                 }
 
                 DischargesByResidentLoader.OnNext(false);
-            }, DischargesByResidentErrorState);
+            }, e => { DischargesByResidentErrorState(e); DischargesByResidentLoader.OnNext(false); });
         }
 
         public void LoadCensusByPayer(DateTime startDate, DateTime endDate)
@@ -274,7 +278,7 @@ namespace Quavenor.Services
                 }
 
                 CensusByPayerLoader.OnNext(false);
-            }, CensusByPayerErrorState);
+            }, e => { CensusByPayerErrorState(e); CensusByPayerLoader.OnNext(false); });
         }
 
         /// <summary>
@@ -306,7 +310,7 @@ namespace Quavenor.Services
                 }
 
                 CensusTrendLoader.OnNext(false);
-            }, CensusTrendErrorState);
+            }, e => { CensusTrendErrorState(e); CensusTrendLoader.OnNext(false); });
         }
         public void LoadHospitalTransfers(DateTime startDate, DateTime endDate)
         {
@@ -337,7 +341,7 @@ namespace Quavenor.Services
                 }
 
                 HospitalTransfersLoader.OnNext(false);
-            }, HospitalTransfersErrorState);
+            }, e => { HospitalTransfersErrorState(e); HospitalTransfersLoader.OnNext(false); });
         }
 
         private void CensusSummaryErrorState(Exception e)

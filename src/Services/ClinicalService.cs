@@ -240,12 +240,12 @@ namespace Quavenor.Services
                     TempsErrorState(e);
                 }
                 // The loader is reset after both the success path and the failure path. A failure
-                // that arrives through the onError callback does not pass through here.
+                // that arrives through the onError callback resets it there.
                 if (refresh)
                     ClinicalTempsRefreshLoader.OnNext(false);
                 else
                     ClinicalTempsLoader.OnNext(false);
-            }, TempsErrorState);
+            }, e => { TempsErrorState(e); (refresh ? ClinicalTempsRefreshLoader : ClinicalTempsLoader).OnNext(false); });
         }
 
         void LoadClinicalO2Sats(bool refresh)
@@ -291,7 +291,7 @@ namespace Quavenor.Services
                     ClinicalO2SatRefreshLoader.OnNext(false);
                 else
                     ClinicalO2SatLoader.OnNext(false);
-            }, O2SatsErrorState);
+            }, e => { O2SatsErrorState(e); (refresh ? ClinicalO2SatRefreshLoader : ClinicalO2SatLoader).OnNext(false); });
         }
 
         public void LoadClinicalCriticalLabs(DateTime startDate, DateTime endDate)
@@ -330,7 +330,7 @@ namespace Quavenor.Services
                 }
                 // The loader is set to false whether the response succeeded or failed.
                 ClinicalCriticalLabsLoader.OnNext(false);
-            }, CriticalLabsErrorState);
+            }, e => { CriticalLabsErrorState(e); ClinicalCriticalLabsLoader.OnNext(false); });
         }
 
         public void LoadClinicalVitals(string residentId)
@@ -426,7 +426,7 @@ namespace Quavenor.Services
                 }
                 // The loader is set to false after both success and failure responses.
                 ClinicalProgressNotesByEntityLoader.OnNext(false);
-            }, ProgressNotesByEntityErrorState);
+            }, e => { ProgressNotesByEntityErrorState(e); ClinicalProgressNotesByEntityLoader.OnNext(false); });
         }
 
         void LoadClinicalAbnormalVitals(bool refresh, int entityId, DateTime startDate, DateTime endDate)
@@ -454,7 +454,7 @@ namespace Quavenor.Services
                     ClinicalAbnormalVitalsRefreshLoader.OnNext(false);
                 else
                     ClinicalAbnormalVitalsLoader.OnNext(false);
-            }, AbnormalVitalsErrorState);
+            }, e => { AbnormalVitalsErrorState(e); (refresh ? ClinicalAbnormalVitalsRefreshLoader : ClinicalAbnormalVitalsLoader).OnNext(false); });
         }
 
         /// <summary>

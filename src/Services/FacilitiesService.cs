@@ -29,7 +29,8 @@ namespace Quavenor.Services
 
 		public void LoadFacilities()
 		{
-			// Loads only once: later calls do nothing until ClearItems resets this handle.
+			// Loads only once: later calls do nothing until ClearItems or a failed load resets this
+			// handle.
 			if (_facilitiesDisposable != null)
 				return;
 			
@@ -62,11 +63,13 @@ namespace Quavenor.Services
 					else
 					{
 						AppCenterService.TrackError(facilitiesResult.Error, errorParams);
+						_facilitiesDisposable = null;
                     }
 				},
 				e =>
 				{
 					AppCenterService.TrackError(e, errorParams);
+					_facilitiesDisposable = null;
                 }
 			);
         }
@@ -99,8 +102,9 @@ namespace Quavenor.Services
 
 		public void ClearItems()
 		{
-			// Nulling the handle allows the next LoadFacilities to fetch again; subscribers then
-			// receive null and must accept it.
+			// Disposing and nulling the handle ends a pending request and allows the next
+			// LoadFacilities to fetch again; subscribers then receive null and must accept it.
+			_facilitiesDisposable?.Dispose();
 			_facilitiesDisposable = null;
 			
 			_facilities.OnNext(null);

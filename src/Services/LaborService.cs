@@ -59,6 +59,7 @@ namespace Quavenor.Services
         /// </summary>
         public void ClearItems()
         {
+            LaborSummaryItems.OnNext(null);
             LaborDirectCareSummaryItems.OnNext(null);
             LaborByEmployeeItems.OnNext(null);
             LaborDirectCareTrendItems.OnNext(null);
@@ -110,7 +111,7 @@ namespace Quavenor.Services
                 // Reached after both success and a handled failure, so the loader does not stay on
                 // after a bad status.
                 LaborSummaryLoader.OnNext(false);
-            }, LaborSummaryErrorState);
+            }, e => { LaborSummaryErrorState(e); LaborSummaryLoader.OnNext(false); });
         }
         public void LoadLaborDirectCareSummary()
         {
@@ -130,16 +131,16 @@ namespace Quavenor.Services
                     }
                     else
                     {
-                        LaborSummaryErrorState(response.Error);
+                        LaborDirectCareSummaryErrorState(response.Error);
                     }
                 }
                 catch (ApiException e)
                 {
-                    LaborSummaryErrorState(e);
+                    LaborDirectCareSummaryErrorState(e);
                 }
                 
                 LaborDirectCareSummaryLoader.OnNext(false);
-            }, LaborSummaryErrorState);
+            }, e => { LaborDirectCareSummaryErrorState(e); LaborDirectCareSummaryLoader.OnNext(false); });
         }
         public void LoadLaborByEmployees(DateTime startDate, DateTime endDate)
         {
@@ -167,7 +168,7 @@ namespace Quavenor.Services
                 }
 
                 LaborByEmployeeLoader.OnNext(false);
-            }, LaborByEmployeeErrorState);
+            }, e => { LaborByEmployeeErrorState(e); LaborByEmployeeLoader.OnNext(false); });
         }
         public void LoadLaborDirectCareTrend()
         {
@@ -195,7 +196,7 @@ namespace Quavenor.Services
                 }
 
                 LaborDirectCareTrendLoader.OnNext(false);
-            }, LaborTrendErrorState);
+            }, e => { LaborTrendErrorState(e); LaborDirectCareTrendLoader.OnNext(false); });
         }
         /// <summary>
         /// Loads the category breakdown for the given date range.
@@ -218,6 +219,7 @@ namespace Quavenor.Services
                         {
                             return labor;
                         }).Reverse().ToList());
+                        LaborByCategoryError.OnNext(null);
                     }
                     else
                     {
@@ -230,7 +232,7 @@ namespace Quavenor.Services
                 }
 
                 LaborByCategoryLoader.OnNext(false);
-            }, LaborByCategoryErrorState);
+            }, e => { LaborByCategoryErrorState(e); LaborByCategoryLoader.OnNext(false); });
         }
         /// <summary>
         /// Same as the dated overload but sends no date range; the result is reversed in the same
@@ -252,6 +254,7 @@ namespace Quavenor.Services
                         {
                             return labor;
                         }).Reverse().ToList());
+                        LaborByCategoryError.OnNext(null);
                     }
                     else
                     {
@@ -264,7 +267,7 @@ namespace Quavenor.Services
                 }
 
                 LaborByCategoryLoader.OnNext(false);
-            }, LaborByCategoryErrorState);
+            }, e => { LaborByCategoryErrorState(e); LaborByCategoryLoader.OnNext(false); });
         }
 
         /// <summary>
@@ -284,6 +287,21 @@ namespace Quavenor.Services
             Crashes.TrackError(e, errorParams);
             
             LaborSummaryError.OnNext("No Labor Summary info");
+        }
+        /// <summary>
+        /// Same reporting as the summary handler, but its message goes to
+        /// LaborDirectCareSummaryError.
+        /// </summary>
+        private void LaborDirectCareSummaryErrorState(Exception e)
+        {
+            Dictionary<string, string> errorParams = new Dictionary<string, string>();
+            errorParams.Add("Message", "No Labor Summary info");
+            errorParams.Add("Username", App.Username);
+            errorParams.Add("TenantId", App.TenantId);
+            errorParams.Add("Client", App.ClientCode);
+            errorParams.Add("SelectedFacility", App.SelectedFacility);
+            Crashes.TrackError(e, errorParams);
+            LaborDirectCareSummaryError.OnNext("No Labor Summary info");
         }
         /// <summary>
         /// Same reporting as the summary handler, but its message goes to LaborByEmployeeError.

@@ -112,7 +112,7 @@ namespace Quavenor.Services
                 {
                     ResidentLoader.OnNext(false);
                 }
-            },  ResidentErrorState);
+            }, e => { ResidentErrorState(e); (refresh ? ResidentRefreshLoader : ResidentLoader).OnNext(false); });
         }
         
         /// <summary>
@@ -169,10 +169,10 @@ namespace Quavenor.Services
                     ResidentsErrorState(e);
                 }
 
-                // The spinner stops on success and on handled failure, but not when the observable
-                // signals an error.
+                // The spinner stops on success and on handled failure; the error handler below stops
+                // it when the observable signals an error.
                 ResidentsLoader.OnNext(false);
-            }, ResidentsErrorState);
+            }, e => { ResidentsErrorState(e); ResidentsLoader.OnNext(false); });
         }
         
         private void ResidentsErrorState(System.Exception e)

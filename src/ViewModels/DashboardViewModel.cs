@@ -128,7 +128,7 @@ namespace Quavenor.ViewModels
             LaborService.LaborByCategoryItems.Where(x => x != null).Subscribe(x => _laborByCategory = x);
 
             // Only the loaders of the sections that are loaded count: the others start true and
-            // would never clear. Direct-care summary errors come on LaborSummaryError.
+            // would never clear.
             var loaders = new List<IObservable<bool>>();
             var errors = new List<IObservable<string>>();
             if (HasCensus)
@@ -139,7 +139,7 @@ namespace Quavenor.ViewModels
             if (HasLabor)
             {
                 loaders.AddRange(new[] { LaborService.LaborDirectCareSummaryLoader, LaborService.LaborDirectCareTrendLoader, LaborService.LaborByCategoryLoader });
-                errors.AddRange(new[] { LaborService.LaborSummaryError, LaborService.LaborDirectCareTrendError, LaborService.LaborByCategoryError });
+                errors.AddRange(new[] { LaborService.LaborDirectCareSummaryError, LaborService.LaborDirectCareTrendError, LaborService.LaborByCategoryError });
             }
             if (loaders.Count == 0)
             {
