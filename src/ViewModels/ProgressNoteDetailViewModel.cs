@@ -50,13 +50,8 @@ namespace Quavenor.ViewModels
                  .Do(_ => IsDataLoaded = true)
                  .Subscribe();
 
-             // Success starts as true, because Error starts false.
-             this.WhenAnyValue(vm => vm.Error)
-                 .Select(x => !x)
-                 .ObserveOn(RxApp.MainThreadScheduler)
-                 .ToPropertyEx(this, vm => vm.Success);
-
-             this.WhenAnyValue(vm => vm.IsDataLoaded)
+             // Success needs a note loaded and no error, so it starts false.
+             this.WhenAnyValue(vm => vm.IsDataLoaded, vm => vm.Error, (isDataLoaded, error) => isDataLoaded && !error)
                  .ObserveOn(RxApp.MainThreadScheduler)
                  .ToPropertyEx(this, vm => vm.Success);
          }

@@ -42,9 +42,8 @@ namespace Quavenor.ViewModels
                 Validate = getValidateResponse.IsSuccessStatusCode ? getValidateResponse.Content : null;
 
                 var getPermissionsResponse = HttpClientService.Rest().GetPermissions(App.Username).Wait();
-                // Permissions are appended, so running the command again adds the same entries a
-                // second time.
-                if (getPermissionsResponse.IsSuccessStatusCode) _permissions.AddRange(getPermissionsResponse.Content);
+                // Permissions replace those of an earlier run.
+                if (getPermissionsResponse.IsSuccessStatusCode) _permissions.Edit(list => { list.Clear(); list.AddRange(getPermissionsResponse.Content); });
             });
 
             // Shows the full exception text, stack trace included, through ErrorString.

@@ -1,4 +1,5 @@
 using System;
+using System.Reactive.Disposables;
 using Quavenor.ViewModels;
 using ReactiveUI;
 using ReactiveUI.XamForms;
@@ -16,10 +17,11 @@ namespace Quavenor.Views
             BindingContext = ViewModel;
 
             // Runs each time the page is activated, so the button-to-command binding is created
-            // while the page is shown, and the button's enabled state follows the command.
+            // while the page is shown and disposed when it deactivates, and the button's enabled
+            // state follows the command.
             this.WhenActivated(disposableRegistration =>
             {
-                this.BindCommand(ViewModel, x => x.SignOutCommand, x => x.SignOutButton);
+                this.BindCommand(ViewModel, x => x.SignOutCommand, x => x.SignOutButton).DisposeWith(disposableRegistration);
             });
         }
     }

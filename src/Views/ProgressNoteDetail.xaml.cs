@@ -1,5 +1,4 @@
 using System.Reactive.Disposables;
-using Quavenor.Helpers;
 using Quavenor.ViewModels;
 using ReactiveUI;
 using ReactiveUI.XamForms;
@@ -24,10 +23,6 @@ namespace Quavenor.Views
                 // hidden in XAML until a value arrives.
                 this.OneWayBind(ViewModel, vm => vm.Error, view => view.ErrorLayout.IsVisible).DisposeWith(disposableRegistration);
                 this.OneWayBind(ViewModel, vm => vm.Success, view => view.ScrollView.IsVisible).DisposeWith(disposableRegistration);
-
-                // This writes ScrollView.IsVisible again, alongside the Success binding above, so
-                // whichever source changes last decides visibility.
-                this.OneWayBind(ViewModel, vm => vm.Error, view => view.ScrollView.IsVisible, Util.ViewModelToViewConverterFunc).DisposeWith(disposableRegistration);
             });
         }
     }

@@ -32,10 +32,6 @@ namespace Quavenor.Views
 						.DisposeWith(disposableRegistration);
 					this.OneWayBind(ViewModel, vm => vm.Success, view => view.ScrollView.IsVisible)
 						.DisposeWith(disposableRegistration);
-					// Two bindings write ScrollView.IsVisible, one from Success and one from
-					// Error. Whichever fires last sets the value.
-					this.OneWayBind(ViewModel, vm => vm.Error, view => view.ScrollView.IsVisible, Util.ViewModelToViewConverterFunc)
-						.DisposeWith(disposableRegistration);
 					
 					// This is two-way because a pull gesture sets RefreshView.IsRefreshing to true
 					// itself, and the view model must see that and later clear it.

@@ -19,7 +19,8 @@ namespace Quavenor.Views
             {
                 this.BindCommand(ViewModel,
                     x => x.SignOutCommand,
-                    x => x.SignOutButton);
+                    x => x.SignOutButton)
+                    .DisposeWith(disposableRegistration);
 
                 // Registered inside WhenActivated and disposed with it, so the handler exists only
                 // while the view is active.

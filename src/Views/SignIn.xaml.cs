@@ -20,7 +20,8 @@ namespace Quavenor.Views
 
                 this.BindCommand(ViewModel,
                         viewModel => viewModel.SignInCommand,
-                        view => view.SignInButton);
+                        view => view.SignInButton)
+                    .DisposeWith(disposableRegistration);
 
                 // Disposing with the activation scope ends the binding when the page deactivates.
                 this.OneWayBind(ViewModel,

@@ -43,7 +43,8 @@ namespace Quavenor.Views
 
                 this.BindCommand(ViewModel,
                     x => x.GetValidateCommand,
-                    x => x.ValidateButton);
+                    x => x.ValidateButton)
+                    .DisposeWith(disposableRegistration);
             });
         }
     }

@@ -165,9 +165,9 @@ namespace Quavenor.ViewModels.Apps
         {
             // Typed text that matches a predefined keyword is not added here. Predefined keywords
             // are added when they are chosen through SelectedKeyword.
-            if (!PredefinedKeywordList.Any(x => x.ToLower().Equals(SearchTerm.Trim().ToLower())))
+            if (!PredefinedKeywordList.Any(x => x.ToLower().Equals(SearchTerm?.Trim().ToLower())))
             {
-                AddKeywordToSelectedList(SearchTerm);
+                AddKeywordToSelectedList(SearchTerm ?? string.Empty);
             }
         }
 
@@ -341,15 +341,7 @@ namespace Quavenor.ViewModels.Apps
                 .Select(x => x.Count > 0)
                 .ToPropertyEx(this, vm => vm.ShowList);
 
-            this.WhenAnyValue(vm => vm.Error)
-                .Select(x => !x)
-                .ObserveOn(RxApp.MainThreadScheduler)
-                .ToPropertyEx(this, vm => vm.Success);
-
-            // This binds Success a second time, to IsDataLoaded. Success therefore follows
-            // whichever of Error or IsDataLoaded changed last, and the filter screen only opens
-            // while Success is true.
-            this.WhenAnyValue(vm => vm.IsDataLoaded)
+            this.WhenAnyValue(vm => vm.IsDataLoaded, vm => vm.Error, (isDataLoaded, error) => isDataLoaded && !error)
                 .ObserveOn(RxApp.MainThreadScheduler)
                 .ToPropertyEx(this, vm => vm.Success);
         }
@@ -487,7 +479,7 @@ namespace Quavenor.ViewModels.Apps
                     {
                         { "Facility", SelectedFacility.FacName },
                         { "DateRange", DateRanges.First(x => x.IsSelected).Name },
-                        { "NoteTypes", string.Join(",", NoteTypesList.Select(x => x.Text))}
+                        { "NoteTypes", string.Join(",", NoteTypesList.Where(x => x.IsChecked).Select(x => x.Text))}
                     });
             }
 

@@ -18,8 +18,8 @@ using ReactiveUI.Fody.Helpers;
 namespace Quavenor.ViewModels.Apps
 {
      /// <summary>
-     /// Lists residents of the selected facility and filters them by name. Success follows both
-     /// Error and IsDataLoaded, so whichever of the two changed last decides its value.
+     /// Lists residents of the selected facility and filters them by name. Success needs both the
+     /// data loaded and no error.
      /// </summary>
      public class AppResidentLookupViewModel : NavigationViewModelBase
      {
@@ -209,7 +209,7 @@ namespace Quavenor.ViewModels.Apps
                      Device.BeginInvokeOnMainThread(() =>
                      {
                          ResidentsList = new ObservableCollection<ResidentListDto>(x);
-                         SearchResults = SearchResidentNames(SearchTerm?.ToLower());
+                         SearchResults = SearchResidentNames(SearchTerm?.Trim());
                      });
                  })
                  .ObserveOn(RxApp.MainThreadScheduler)
@@ -226,14 +226,8 @@ namespace Quavenor.ViewModels.Apps
                  })
                  .Subscribe();
 
-             // Both pipelines write to Success, so the later of the two wins. The value is not
-             // combined from both flags.
-             this.WhenAnyValue(x => x.Error)
-                 .Select(x => !x)
-                 .ObserveOn(RxApp.MainThreadScheduler)
-                 .ToPropertyEx(this, x => x.Success);
-
-             this.WhenAnyValue(x => x.IsDataLoaded)
+             // Success is combined from both flags, so a failed load blocks the filter.
+             this.WhenAnyValue(x => x.IsDataLoaded, x => x.Error, (isDataLoaded, error) => isDataLoaded && !error)
                  .ObserveOn(RxApp.MainThreadScheduler)
                  .ToPropertyEx(this, x => x.Success);
          }
@@ -314,7 +308,7 @@ namespace Quavenor.ViewModels.Apps
              if (isFacilitySelectionChanged)
              {
                  AppCenterService.TrackEvent(
-                     "Apps - Progress Notes Lookup Screen - Filter Progress Notes",
+                     "Apps - Resident Lookup Screen - Filter Residents",
                      new Dictionary<string, string>
                      {
                          {"Facility", SelectedFacility.FacName},

@@ -208,8 +208,8 @@ namespace Quavenor.ViewModels.Reports
                 VitalTypesList = new ObservableCollection<MultiSelectItem>(newVitalTypesList);
             }
 
-            // A filter event is tracked only when something actually changed. It logs every vital
-            // type's text, not just the checked ones.
+            // A filter event is tracked only when something actually changed. It logs the checked
+            // vital types.
             if (isDateRangeNew || isFacilityNew || isVitalTypesNew)
             {
                 AppCenterService.TrackEvent("Report - Abnormal Vitals Screen - Filter Abnormal Vitals",
@@ -217,7 +217,7 @@ namespace Quavenor.ViewModels.Reports
                     {
                         {"Facility", SelectedFacility.FacName},
                         {"DateRange", DateRanges.First(x => x.IsSelected).Name},
-                        {"VitalTypes", string.Join(",", VitalTypesList.Select(x => x.Text))}
+                        {"VitalTypes", string.Join(",", VitalTypesList.Where(x => x.IsChecked).Select(x => x.Text))}
                     });
             }
 
@@ -294,10 +294,10 @@ namespace Quavenor.ViewModels.Reports
                 .Do(x => { Error = x; })
                 .Subscribe();
 
-            // Empty or null results are ignored. The earlier list stays in
-            // OriginalResidentsAbnormalVitals, though the view was cleared before the load.
+            // Null results are ignored. An empty result replaces the earlier list, so no readings
+            // of another facility or range stay behind.
             this.WhenAnyObservable(vm => vm.ClinicalService.ClinicalAbnormalVitalsItems)
-                .Where(x => x != null && x.Count > 0)
+                .Where(x => x != null)
                 .Do(x =>
                 {
                     // The collection swap and re-filter are posted to the UI thread, because they
@@ -319,18 +319,13 @@ namespace Quavenor.ViewModels.Reports
                 .ObserveOn(RxApp.MainThreadScheduler)
                 .ToPropertyEx(this, vm => vm.SelectedDateRangeValue);
 
-            // Two sources feed Success: the inverse of Error, and IsDataLoaded. Whichever emitted
-            // last decides the value.
-            this.WhenAnyValue(vm => vm.Error).Select(x => !x).ObserveOn(RxApp.MainThreadScheduler)
+            // Success needs both: the data loaded and no error.
+            this.WhenAnyValue(vm => vm.IsDataLoaded, vm => vm.Error, (isDataLoaded, error) => isDataLoaded && !error).ObserveOn(RxApp.MainThreadScheduler)
                 .ToPropertyEx(this, vm => vm.Success);
 
-            this.WhenAnyValue(vm => vm.IsDataLoaded).ObserveOn(RxApp.MainThreadScheduler)
-                .ToPropertyEx(this, vm => vm.Success);
-
-            // IsDataLoaded turns true only when a non-empty list arrives. An empty result never
-            // marks the page as loaded.
+            // IsDataLoaded turns true when a list arrives, an empty one too.
             this.WhenAnyValue(vm => vm.OriginalResidentsAbnormalVitals)
-                .Select(x => x.Count > 0)
+                .Select(x => x != null)
                 .Where(x => x)
                 .ObserveOn(RxApp.MainThreadScheduler)
                 .Do(x => { IsDataLoaded = x; })

@@ -202,14 +202,9 @@ namespace Quavenor.ViewModels.Reports
               .ObserveOn(RxApp.MainThreadScheduler)
               .ToPropertyEx(this, vm => vm.SelectedDateRangeValue);
 
-            this.WhenAnyValue(vm => vm.Error)
-              .Select(x => !x)
+            this.WhenAnyValue(vm => vm.IsDataLoaded, vm => vm.Error, (isDataLoaded, error) => isDataLoaded && !error)
               .ObserveOn(RxApp.MainThreadScheduler)
               .ToPropertyEx(this, vm => vm.Success);
-
-            this.WhenAnyValue(vm => vm.IsDataLoaded)
-               .ObserveOn(RxApp.MainThreadScheduler)
-               .ToPropertyEx(this, vm => vm.Success);
 
             // This reacts only when the collection is replaced. Clear() on the same instance
             // raises no property change, so NoResults keeps its last value until the next

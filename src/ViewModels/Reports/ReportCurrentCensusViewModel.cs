@@ -154,15 +154,12 @@ namespace Quavenor.ViewModels.Reports
                     (censusSummaryLoader, censusByResidentLoader) => !censusSummaryLoader && !censusByResidentLoader)
                 .ObserveOn(RxApp.MainThreadScheduler).Do(x => { IsDataLoaded = x; }).Subscribe();
 
-            // Both error streams write the same Error property, so whichever service stream emits
-            // last decides it. An empty or null message clears the error even if the other stream
-            // has reported one.
-            this.WhenAnyObservable(vm => vm.CensusService.CensusSummaryError)
-                .Select(censusSummaryError => !string.IsNullOrEmpty(censusSummaryError))
-                .ObserveOn(RxApp.MainThreadScheduler).Do(x => { Error = x; }).Subscribe();
-
-            this.WhenAnyObservable(vm => vm.CensusService.CensusByResidentError)
-                .Select(censusByResidentError => !string.IsNullOrEmpty(censusByResidentError))
+            // Error is set while either error stream holds a message, so an empty message from one
+            // does not hide the other's error.
+            this.WhenAnyObservable(vm => vm.CensusService.CensusSummaryError,
+                    vm => vm.CensusService.CensusByResidentError,
+                    (censusSummaryError, censusByResidentError) =>
+                        !string.IsNullOrEmpty(censusSummaryError) || !string.IsNullOrEmpty(censusByResidentError))
                 .ObserveOn(RxApp.MainThreadScheduler).Do(x => { Error = x; }).Subscribe();
 
             // The list is assigned inside Do, before ObserveOn, so the property change is raised
@@ -187,12 +184,8 @@ namespace Quavenor.ViewModels.Reports
                 .Select(dateRanges => dateRanges.First(x => x.IsSelected).Name).ObserveOn(RxApp.MainThreadScheduler)
                 .ToPropertyEx(this, vm => vm.SelectedDateRangeValue);
 
-            // Success is bound by two sources, from Error and from IsDataLoaded, and it holds
-            // whichever of them emitted last.
-            this.WhenAnyValue(vm => vm.Error).Select(x => !x).ObserveOn(RxApp.MainThreadScheduler)
-                .ToPropertyEx(this, vm => vm.Success);
-
-            this.WhenAnyValue(vm => vm.IsDataLoaded).ObserveOn(RxApp.MainThreadScheduler)
+            // Success needs both: the data loaded and no error.
+            this.WhenAnyValue(vm => vm.IsDataLoaded, vm => vm.Error, (isDataLoaded, error) => isDataLoaded && !error).ObserveOn(RxApp.MainThreadScheduler)
                 .ToPropertyEx(this, vm => vm.Success);
 
             // This watches only the reference to CensusByResidentSelectedList. Clearing the
@@ -200,11 +193,6 @@ namespace Quavenor.ViewModels.Reports
             // is assigned.
             this.WhenAnyValue(vm => vm.CensusByResidentSelectedList)
                 .Select(x => x.Count <= 0).ObserveOn(RxApp.MainThreadScheduler).ToPropertyEx(this, vm => vm.NoResults);
-
-            // On any error the cached service lists are emptied, so a later retry starts from
-            // empty lists.
-            this.WhenAnyValue(vm => vm.Error).Where(x => x).ObserveOn(RxApp.MainThreadScheduler)
-                .Do(x => { ClearItems(); }).Subscribe();
 
             // The rings are rebuilt on each summary change. A null summary leaves them empty. The
             // three colors are looked up in application resources, so those keys must exist.

@@ -164,6 +164,7 @@ namespace Quavenor.ViewModels.Reports
             // Resets the selection before it is rebuilt, so the results of the previous facility
             // or range do not mix with the new ones.
             LaborSummary = null;
+            LaborByCategorySelectedList.Clear();
             LaborByEmployeeSelectedList.Clear();
             ReportingGroupList.Clear();
         }
@@ -219,28 +220,11 @@ namespace Quavenor.ViewModels.Reports
              * Listens to each service error to show the error view
              */
             this.WhenAnyObservable(
-                    x => x.LaborService.LaborSummaryError)
-                .Select(laborSummaryError => !string.IsNullOrEmpty(laborSummaryError))
-                .ObserveOn(RxApp.MainThreadScheduler)
-                .Do(x =>
-                {
-                    Error = x;
-                })
-                .Subscribe();
-            
-            this.WhenAnyObservable(
-                    x => x.LaborService.LaborByEmployeeError)
-                .Select(laborByEmployeeError => !string.IsNullOrEmpty(laborByEmployeeError))
-                .ObserveOn(RxApp.MainThreadScheduler)
-                .Do(x =>
-                {
-                    Error = x;
-                })
-                .Subscribe();
-            
-            this.WhenAnyObservable(
-                    x => x.LaborService.LaborByCategoryError)
-                .Select(laborByCategoryError => !string.IsNullOrEmpty(laborByCategoryError))
+                    x => x.LaborService.LaborSummaryError,
+                    x => x.LaborService.LaborByEmployeeError,
+                    x => x.LaborService.LaborByCategoryError,
+                    (laborSummaryError, laborByEmployeeError, laborByCategoryError) =>
+                        !string.IsNullOrEmpty(laborSummaryError) || !string.IsNullOrEmpty(laborByEmployeeError) || !string.IsNullOrEmpty(laborByCategoryError))
                 .ObserveOn(RxApp.MainThreadScheduler)
                 .Do(x =>
                 {
@@ -313,17 +297,9 @@ namespace Quavenor.ViewModels.Reports
                 .ToPropertyEx(this, vm => vm.SelectedDateRangeValue);
             
             /*
-             * Listens for any error changes to update success 
+             * Listens for loading data and error changes to update success 
              */
-            this.WhenAnyValue(vm => vm.Error)
-                .Select(x => !x)
-                .ObserveOn(RxApp.MainThreadScheduler)
-                .ToPropertyEx(this, vm => vm.Success);
-            
-            /*
-             * Listens for loading data changes to update success 
-             */
-            this.WhenAnyValue(vm => vm.IsDataLoaded)
+            this.WhenAnyValue(vm => vm.IsDataLoaded, vm => vm.Error, (isDataLoaded, error) => isDataLoaded && !error)
                 .ObserveOn(RxApp.MainThreadScheduler)
                 .ToPropertyEx(this, vm => vm.Success);
             
@@ -341,25 +317,12 @@ namespace Quavenor.ViewModels.Reports
                 .ToPropertyEx(this, x => x.NoResults);
 
             /*
-             * Listens for an error, and clears the list 
-             */
-            this.WhenAnyValue(vm => vm.Error)
-                .Where(x => x)
-                .ObserveOn(RxApp.MainThreadScheduler)
-                .Do(x =>
-                {
-                    ClearItems();
-                })
-                .Subscribe();
-
-            /*
              * Builds the labor overview list based on selected facility
              */
             this.WhenAnyValue(vm => vm.LaborSummary)
                 .Select(labor =>
                 {
-                    // A null summary yields an empty list, and the Where below drops it.
-                    // LaborOverview therefore keeps its last rows instead of being cleared.
+                    // A null summary yields an empty list, which clears LaborOverview.
                     var list = new List<LaborOverviewItem>();
 
                     if (labor == null)
@@ -375,7 +338,6 @@ namespace Quavenor.ViewModels.Reports
                     
                     return list;
                 })
-                .Where(list => list.Count != 0)
                 .Do(list =>
                 {
                     LaborOverview.Clear();

@@ -194,12 +194,7 @@ namespace Quavenor.ViewModels.Reports
                 .ObserveOn(RxApp.MainThreadScheduler)
                 .ToPropertyEx(this, vm => vm.SelectedDateRangeValue);
 
-            this.WhenAnyValue(vm => vm.Error)
-                .Select(x => !x)
-                .ObserveOn(RxApp.MainThreadScheduler)
-                .ToPropertyEx(this, vm => vm.Success);
-
-            this.WhenAnyValue(vm => vm.IsDataLoaded)
+            this.WhenAnyValue(vm => vm.IsDataLoaded, vm => vm.Error, (isDataLoaded, error) => isDataLoaded && !error)
                 .ObserveOn(RxApp.MainThreadScheduler)
                 .ToPropertyEx(this, vm => vm.Success);
 

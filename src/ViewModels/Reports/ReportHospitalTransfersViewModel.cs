@@ -124,10 +124,10 @@ namespace Quavenor.ViewModels.Reports
                 .Do(x => Error = x)
                 .Subscribe();
 
-            // Null or empty results are dropped here. An empty load therefore never reaches the
-            // facility filter, and the previous rows stay until Error or a reload clears them.
+            // Null results are dropped here. An empty load reaches the facility filter, which clears
+            // the previous rows.
             this.WhenAnyObservable(vm => vm.CensusService.HospitalTransfersItems)
-                .Where(x => x != null && x.Count > 0)
+                .Where(x => x != null)
                 .ObserveOn(RxApp.MainThreadScheduler)
                 .Subscribe(x =>
                 {
@@ -142,12 +142,7 @@ namespace Quavenor.ViewModels.Reports
                 .ObserveOn(RxApp.MainThreadScheduler)
                 .ToPropertyEx(this, vm => vm.SelectedDateRangeValue);
 
-            this.WhenAnyValue(vm => vm.Error)
-                .Select(x => !x)
-                .ObserveOn(RxApp.MainThreadScheduler)
-                .ToPropertyEx(this, vm => vm.Success);
-
-            this.WhenAnyValue(vm => vm.IsDataLoaded)
+            this.WhenAnyValue(vm => vm.IsDataLoaded, vm => vm.Error, (isDataLoaded, error) => isDataLoaded && !error)
                 .ObserveOn(RxApp.MainThreadScheduler)
                 .ToPropertyEx(this, vm => vm.Success);
 

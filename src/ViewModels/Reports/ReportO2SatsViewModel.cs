@@ -146,8 +146,7 @@ namespace Quavenor.ViewModels.Reports
                 .Do(x => IsRefreshing = !x)
                 .Subscribe();
 
-            _success = this.WhenAnyValue(vm => vm.Error)
-                .Select(x => !x)
+            _success = this.WhenAnyValue(vm => vm.IsDataLoaded, vm => vm.Error, (isDataLoaded, error) => isDataLoaded && !error)
                 .ObserveOn(RxApp.MainThreadScheduler)
                 .ToProperty(this, vm => vm.Success);
 
@@ -167,10 +166,6 @@ namespace Quavenor.ViewModels.Reports
                 })
                 .Subscribe();
 
-            _success = this.WhenAnyValue(vm => vm.IsDataLoaded)
-                .ObserveOn(RxApp.MainThreadScheduler)
-                .ToProperty(this, vm => vm.Success);
-
             // Selection runs only when a facility is set, the data is loaded and there is no
             // error. Error is read at emission time and does not trigger the selection itself.
             this.WhenAnyValue(vm => vm.SelectedFacility, vm => vm.IsDataLoaded,
@@ -180,12 +175,13 @@ namespace Quavenor.ViewModels.Reports
                 .ObserveOn(RxApp.MainThreadScheduler)
                 .Subscribe();
 
-            // When a refresh finishes without error, the loaded data is selected again.
+            // When a refresh finishes without error, the loaded data is selected again once a
+            // facility is set.
             this.WhenAnyValue(vm => vm.IsRefreshing)
                 .Where(x => !x && !Error)
                 .Do(_ =>
                 {
-                    if (IsDataLoaded)
+                    if (IsDataLoaded && SelectedFacility != null)
                     {
                         SelectDataFromSelectedFacility();
                     }
@@ -268,8 +264,9 @@ namespace Quavenor.ViewModels.Reports
 
         public override void OnNavigatedFrom(INavigationParameters parameters)
         {
-            // Leaving the page ends the facility subscription and the service-driven
-            // subscriptions.
+            // Leaving the page for good (going back) ends the facility subscription and the
+            // service-driven subscriptions; a page opened over it leaves them running.
+            if (parameters.GetNavigationMode() != NavigationMode.Back) return;
             _facilityDisposable.Dispose();
 
             foreach (var clinicalServiceDisposable in _clinicalServiceDisposableList)

@@ -172,12 +172,7 @@ namespace Quavenor.ViewModels.Reports
             })
             .Subscribe();
 
-            this.WhenAnyValue(vm => vm.Error)
-            .Select(x => !x)
-            .ObserveOn(RxApp.MainThreadScheduler)
-            .ToPropertyEx(this, vm => vm.Success);
-
-            this.WhenAnyValue(vm => vm.IsDataLoaded)
+            this.WhenAnyValue(vm => vm.IsDataLoaded, vm => vm.Error, (isDataLoaded, error) => isDataLoaded && !error)
             .ObserveOn(RxApp.MainThreadScheduler)
             .ToPropertyEx(this, vm => vm.Success);
 
@@ -190,12 +185,12 @@ namespace Quavenor.ViewModels.Reports
                 .Subscribe();
 
             // This reselects after a refresh finishes without an error, but only if data is
-            // loaded.
+            // loaded and a facility is set.
             this.WhenAnyValue(vm => vm.IsRefreshing)
                 .Where(x => !x && !Error)
                 .Do(_ =>
                     {
-                        if (IsDataLoaded)
+                        if (IsDataLoaded && SelectedFacility != null)
                         {
                             SelectDataFromSelectedFacility();
                         }
@@ -271,7 +266,9 @@ namespace Quavenor.ViewModels.Reports
 
         public override void OnNavigatedFrom(INavigationParameters parameters)
         {
-            // The facility subscription and the four service subscriptions end here.
+            // The facility subscription and the four service subscriptions end here when the page
+            // is left for good (going back); a page opened over it leaves them running.
+            if (parameters.GetNavigationMode() != NavigationMode.Back) return;
             _facilityDisposable.Dispose();
             foreach (var cs in _clinicalServiceDisposableList)
             {

@@ -22,7 +22,7 @@ namespace Quavenor.Views.Templates
 
         public string TitleText
         {
-            get { return GetValue(TitleTextProperty).ToString(); }
+            get { return GetValue(TitleTextProperty)?.ToString(); }
             set { SetValue(TitleTextProperty, value); }
         }
 
@@ -30,7 +30,7 @@ namespace Quavenor.Views.Templates
         {
             LabelIconTemplate templateLabelIcon = (LabelIconTemplate)bindable;
 
-            templateLabelIcon.Title.Text = newValue.ToString();
+            templateLabelIcon.Title.Text = newValue?.ToString();
         }
 
         /// <summary>
@@ -47,7 +47,7 @@ namespace Quavenor.Views.Templates
 
         public string IconSource
         {
-            get { return GetValue(IconSourceProperty).ToString(); }
+            get { return GetValue(IconSourceProperty)?.ToString(); }
             set { SetValue(IconSourceProperty, value); }
         }
 
@@ -55,7 +55,7 @@ namespace Quavenor.Views.Templates
         {
             LabelIconTemplate templateLabelIcon = (LabelIconTemplate)bindable;
 
-            templateLabelIcon.Icon.Text = newValue.ToString();
+            templateLabelIcon.Icon.Text = newValue?.ToString();
         }
 
         /// <summary>

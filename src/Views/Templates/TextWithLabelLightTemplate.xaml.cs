@@ -12,8 +12,7 @@ namespace Quavenor.Views.Templates
 	public partial class TextWithLabelLightTemplate : ReactiveContentView<TextWithLabelLightTemplateViewModel>
 	{
 		/// <summary>
-		/// Default is "" so the getter's ToString() has a value before anything is bound; the
-		/// change callback pushes each new value straight into ValueLabel.
+		/// Default is ""; the change callback pushes each new value straight into ValueLabel.
 		/// </summary>
 		public static readonly BindableProperty ValueProperty =
 			BindableProperty.Create("Value", typeof(string), typeof(TextWithLabelLightTemplate), "", BindingMode.TwoWay, null, ValuePropertyChanged);
@@ -29,7 +28,7 @@ namespace Quavenor.Views.Templates
 
 		public string Value
 		{
-			get => GetValue(ValueProperty).ToString();
+			get => GetValue(ValueProperty)?.ToString();
 			set => SetValue(ValueProperty, value);
 
 		}
@@ -37,14 +36,13 @@ namespace Quavenor.Views.Templates
 		private static void ValuePropertyChanged(BindableObject bindable, object oldValue, object newValue)
 		{
 			var templateBuilder = (bindable as TextWithLabelLightTemplate);
-			// A null value clears the label's text. The getter would then throw on ToString(),
-			// because GetValue returns null.
+			// A null value clears the label's text, and the getter then returns null.
 			templateBuilder.ValueLabel.Text = newValue?.ToString();
 		}
 		
 		public string Description
 		{
-			get => GetValue(DescriptionProperty).ToString();
+			get => GetValue(DescriptionProperty)?.ToString();
 			set => SetValue(DescriptionProperty, value);
 
 		}
