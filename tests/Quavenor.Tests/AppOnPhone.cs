@@ -42,7 +42,7 @@ namespace Quavenor.Tests
             Environment.SetEnvironmentVariable("PATH", Path.Combine(Stubs, "browser") + ":" + Environment.GetEnvironmentVariable("PATH"));
             AppDomain.CurrentDomain.ProcessExit += (s, e) =>
             {
-                foreach (var server in Servers.Values) server.Process.Kill();
+                foreach (var server in Servers.Values.Where(server => !server.Process.HasExited)) server.Process.Kill();
             };
         }
 
@@ -57,29 +57,44 @@ namespace Quavenor.Tests
         public static Phone Start(string user = Manager)
         {
             if (!Servers.TryGetValue(user, out var server))
-            {
-                int api = FreePort(), signIn = FreePort();
-                var info = new ProcessStartInfo("dotnet")
-                {
-                    ArgumentList = { Path.Combine(Path.GetDirectoryName(typeof(AppOnPhone).Assembly.Location).Replace("tests/Quavenor.Tests", "stubs/Api"), "Api.dll"),
-                        "--urls", $"http://127.0.0.1:{api};https://127.0.0.1:{signIn}" },
-                    RedirectStandardOutput = true,
-                    RedirectStandardError = true,
-                };
-                info.Environment["SIGNIN_USER"] = user;
-                info.Environment["Kestrel__Certificates__Default__Path"] = Path.Combine(Stubs, "Api", "loopback.pem");
-                info.Environment["Kestrel__Certificates__Default__KeyPath"] = Path.Combine(Stubs, "Api", "loopback-key.pem");
-                var process = Process.Start(info);
-                process.BeginOutputReadLine();
-                process.BeginErrorReadLine();
-                server = Servers[user] = (process, api, signIn);
-                WaitFor(api);
-            }
+                server = Launch(user, FreePort(), FreePort());
+            else if (server.Process.HasExited)
+                server = Launch(user, server.Api, server.SignIn);
             Environment.SetEnvironmentVariable("API_BASE_ADDRESS", $"http://127.0.0.1:{server.Api}/");
             Environment.SetEnvironmentVariable("OAUTH_AUTHORITY", $"https://127.0.0.1:{server.SignIn}/organizations");
             var phone = new Phone();
             phone.Start(() => new App(new PhoneInitializer()));
             return phone;
+        }
+
+        /// <summary>Stops the user's stand-ins, as a network that goes down under the app.</summary>
+        public static void StopServers(string user = Manager)
+        {
+            Servers[user].Process.Kill();
+            Servers[user].Process.WaitForExit();
+        }
+
+        /// <summary>Starts the user's stand-ins again on their ports, as the network comes back.</summary>
+        public static void RestartServers(string user = Manager) => Launch(user, Servers[user].Api, Servers[user].SignIn);
+
+        private static (Process Process, int Api, int SignIn) Launch(string user, int api, int signIn)
+        {
+            var info = new ProcessStartInfo("dotnet")
+            {
+                ArgumentList = { Path.Combine(Path.GetDirectoryName(typeof(AppOnPhone).Assembly.Location).Replace("tests/Quavenor.Tests", "stubs/Api"), "Api.dll"),
+                    "--urls", $"http://127.0.0.1:{api};https://127.0.0.1:{signIn}" },
+                RedirectStandardOutput = true,
+                RedirectStandardError = true,
+            };
+            info.Environment["SIGNIN_USER"] = user;
+            info.Environment["Kestrel__Certificates__Default__Path"] = Path.Combine(Stubs, "Api", "loopback.pem");
+            info.Environment["Kestrel__Certificates__Default__KeyPath"] = Path.Combine(Stubs, "Api", "loopback-key.pem");
+            var process = Process.Start(info);
+            process.BeginOutputReadLine();
+            process.BeginErrorReadLine();
+            var server = Servers[user] = (process, api, signIn);
+            WaitFor(api);
+            return server;
         }
 
         /// <summary>Starts the app and signs in with Microsoft as the user.</summary>

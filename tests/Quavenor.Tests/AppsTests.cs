@@ -119,5 +119,19 @@ namespace Quavenor.Tests
             phone.Tap("Baker, Alice");
             Assert.Contains("Resident had a *fall* in the bathroom", phone.Show());
         }
+
+        [Fact]
+        public void WithTheBackendDownResidentLookupOffersRetryAndNoFilter()
+        {
+            var phone = AppOnPhone.Open("Apps");
+            AppOnPhone.StopServers();
+            phone.Tap("RESIDENT LOOKUP");
+
+            phone.Tap("\uF236");
+
+            var screen = phone.Show();
+            Assert.StartsWith("== Resident Lookup ==", screen);
+            Assert.Contains("Could not load app. Try again later.\n[Retry]", screen);
+        }
     }
 }

@@ -94,6 +94,37 @@ namespace Quavenor.Tests
             Assert.Contains("Pierce, Clara", mapleRidge);
             Assert.Contains("St. Luke's Hospital", mapleRidge);
             Assert.DoesNotContain("Turner, Olive", mapleRidge);
+
+            // No transfer of Maple Ridge in the last 24 hours, and mostly none at all: the rows of 7 Days go.
+            Assert.DoesNotContain("Pierce, Clara", Filter(phone, null, "24 Hours"));
+        }
+
+        [Fact]
+        public void EachCensusReportShowsOnlyItsRetryWhenTheBackendIsDown()
+        {
+            var phone = AppOnPhone.Open("Reports", "Census");
+            AppOnPhone.StopServers();
+
+            foreach (var (report, title) in new[] { ("DAILY CENSUS", "Daily Census"), ("ADMISSIONS", "Admissions"), ("DISCHARGES", "Discharges"), ("HOSPITAL TRANSFERS", "Hospital Transfers") })
+            {
+                phone.Tap(report);
+                Assert.Equal($"== {title} ==\n[]\n\nNo {title}\n[Retry]\n", AppOnPhone.Plain(phone.Show()));
+                phone.Back();
+            }
+        }
+
+        [Fact]
+        public void DailyCensusOfAFacilityWithoutResidentsThenOfAnother()
+        {
+            var phone = AppOnPhone.Open("Reports", "Census", "DAILY CENSUS");
+
+            var willowCreek = Filter(phone, "Willow Creek", "Today");
+            phone.Tap(FilterIcon);
+            phone.Pick("Willow Creek", "Cedar Grove");
+            phone.Tap("APPLY");
+
+            Assert.Contains("No Daily Census\n[Retry]", willowCreek);
+            Assert.Contains("[chart] Actual 50%", phone.Show());
         }
 
         [Fact]

@@ -1,9 +1,22 @@
+using Quavenor.ViewModels.Reports;
+using Xamarin.Forms;
 using Xunit;
 
 namespace Quavenor.Tests
 {
     public class ClinicalAndStaffingReportTests
     {
+        private const string FilterIcon = "\uF236";
+
+        /// <summary>Opens the Filter on the report, picks the facility and range if given, and applies them.</summary>
+        private static string Filter(PhoneHost.Phone phone, string facility, string range)
+        {
+            phone.Tap(FilterIcon);
+            if (facility != null) phone.Pick("Cedar Grove", facility);
+            if (range != null) phone.Tap(range);
+            phone.Tap("APPLY");
+            return AppOnPhone.Plain(phone.Show());
+        }
 
         [Fact]
         public void DailyLaborLoadsOnFirstOpenWithGroupsCategoriesAndEmployees()
@@ -60,6 +73,78 @@ namespace Quavenor.Tests
             var screen = AppOnPhone.Plain(AppOnPhone.Open("Reports", "Clinical", "TEMPS").Show());
 
             Assert.Contains("26 hours\n\nCarter, Dennis\nKeller, Harold\nSutton, Louis\nResidents with temps at or over 99\n\nBaker, Alice", screen);
+        }
+
+        [Fact]
+        public void DailyLaborOfAnotherFacilityRestsOnThatFacilitysCategoriesOnly()
+        {
+            var phone = AppOnPhone.Open("Reports", "Staffing", "DAILY LABOR");
+
+            Filter(phone, "Maple Ridge", null);
+
+            ReportDailyLaborViewModel report = null;
+            phone.Run(() => report = (ReportDailyLaborViewModel)((NavigationPage)Application.Current.MainPage).CurrentPage.BindingContext);
+            Assert.NotEmpty(report.LaborByCategorySelectedList);
+            Assert.All(report.LaborByCategorySelectedList, category => Assert.Equal(102, category.EntityId));
+        }
+
+        [Fact]
+        public void ReportsShowOnlyTheirRetryWhenTheBackendIsDown()
+        {
+            var phone = AppOnPhone.Open("Reports", "Clinical");
+            AppOnPhone.StopServers();
+
+            phone.Tap("CRITICAL LABS");
+            var labs = AppOnPhone.Plain(phone.Show());
+            phone.Back();
+            phone.Tap("ABNORMAL VITALS");
+            var vitals = AppOnPhone.Plain(phone.Show());
+            phone.Back();
+            phone.Back();
+            phone.Tap("Staffing");
+            phone.Tap("DAILY LABOR");
+
+            Assert.Equal("== Critical Labs ==\n[]\n\nNo Critical Labs\n[Retry]\n", labs);
+            Assert.Equal("== Abnormal Vitals ==\n[]\n\nNo Abnormal Vitals\n[Retry]\n", vitals);
+            Assert.Equal("== Daily Labor ==\n[]\n\nNo Daily Labor\n[Retry]\n", AppOnPhone.Plain(phone.Show()));
+        }
+
+        [Fact]
+        public void AbnormalVitalsOf24HoursAreOfTheLast24Hours()
+        {
+            var phone = AppOnPhone.Open("Reports", "Clinical", "ABNORMAL VITALS");
+            var day = phone.Show();
+
+            var threeDays = Filter(phone, null, "3 Days");
+
+            Assert.DoesNotContain("Keller, Harold", day);
+            Assert.Contains("Keller, Harold", threeDays);
+        }
+
+        [Fact]
+        public void AbnormalVitalsOfAFacilityWithoutReadingsShowNone()
+        {
+            var phone = AppOnPhone.Open("Reports", "Clinical", "ABNORMAL VITALS");
+
+            var screen = Filter(phone, "Willow Creek", null);
+
+            Assert.DoesNotContain("(busy)", screen);
+            Assert.DoesNotContain("Irwin, Bernard", screen);
+            Assert.Contains("No Abnormal Vitals", screen);
+        }
+
+        [Fact]
+        public void O2SatsRefreshAfterAResidentsDetail()
+        {
+            var phone = AppOnPhone.Open("Reports", "Clinical", "O2 SATS");
+            phone.Tap("Ellis, James");
+            phone.Back();
+
+            phone.Pull();
+
+            var screen = phone.Show();
+            Assert.DoesNotContain("(refreshing)", screen);
+            Assert.Contains("Ellis, James", screen);
         }
     }
 }

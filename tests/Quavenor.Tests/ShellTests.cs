@@ -75,6 +75,21 @@ namespace Quavenor.Tests
         }
 
         [Fact]
+        public void DashboardLoadsOnRetryOnceTheBackendIsBack()
+        {
+            var phone = AppOnPhone.SignedIn();
+            AppOnPhone.StopServers();
+            phone.Pull();
+            var down = phone.Show();
+            AppOnPhone.RestartServers();
+
+            phone.Tap("Retry");
+
+            Assert.Contains("[Retry]", down);
+            Assert.Equal("12", Below(phone.Show(), "Actual"));
+        }
+
+        [Fact]
         public void UserWithoutCensusOrPayrollSeesNoDashboard()
         {
             var screen = AppOnPhone.SignedIn(AppOnPhone.Clinician).Show();

@@ -279,11 +279,10 @@ namespace Quavenor.ViewModels.Reports
                 .Do(x => { FacilitiesService.SetSelectedFacility(x); })
                 .Subscribe();
 
-            // The loader value is inverted, and only false results pass on. So IsDataLoaded is
-            // only ever set to false here, which happens while a load is running.
+            // The loader value is inverted, so IsDataLoaded is false while a load is running and
+            // true once it ends, with readings, with none or with an error.
             this.WhenAnyObservable(vm => vm.ClinicalService.ClinicalAbnormalVitalsLoader)
                 .Select(clinicalAbnormalVitalsLoader => !clinicalAbnormalVitalsLoader)
-                .Where(x => !x)
                 .ObserveOn(RxApp.MainThreadScheduler)
                 .Do(x => { IsDataLoaded = x; })
                 .Subscribe();
@@ -323,9 +322,9 @@ namespace Quavenor.ViewModels.Reports
             this.WhenAnyValue(vm => vm.IsDataLoaded, vm => vm.Error, (isDataLoaded, error) => isDataLoaded && !error).ObserveOn(RxApp.MainThreadScheduler)
                 .ToPropertyEx(this, vm => vm.Success);
 
-            // IsDataLoaded turns true when a list arrives, an empty one too.
+            // A non-empty list also marks the page as loaded.
             this.WhenAnyValue(vm => vm.OriginalResidentsAbnormalVitals)
-                .Select(x => x != null)
+                .Select(x => x.Count > 0)
                 .Where(x => x)
                 .ObserveOn(RxApp.MainThreadScheduler)
                 .Do(x => { IsDataLoaded = x; })
