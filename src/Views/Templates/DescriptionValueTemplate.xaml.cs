@@ -20,9 +20,8 @@ namespace Quavenor.Views.Templates
 
         public string Value 
         {
-            // Unlike the label callback, this calls ToString directly, so after Value is set to
-            // null the getter throws a null reference exception.
-            get =>  GetValue(ValueProperty).ToString();
+            // Like the label callback, a null value reads as null.
+            get =>  GetValue(ValueProperty)?.ToString();
             set => SetValue(ValueProperty, value);
         }
 
@@ -43,9 +42,8 @@ namespace Quavenor.Views.Templates
 
         public string Description
         {
-            // Throws a null reference exception once Description is null, for the same reason as
-            // Value.
-            get => GetValue(DescriptionProperty).ToString();
+            // A null Description reads as null, as Value does.
+            get => GetValue(DescriptionProperty)?.ToString();
             set => SetValue(DescriptionProperty, value);
         }
 
