@@ -113,6 +113,19 @@ namespace Quavenor.Tests
             return phone;
         }
 
+        /// <summary>The Filter icon of a report's or lookup's toolbar.</summary>
+        public const string FilterIcon = "\uF236";
+
+        /// <summary>Opens the Filter on the screen, picks the facility and taps the range where given, and applies them.</summary>
+        public static string Filter(Phone phone, string facility, string range)
+        {
+            phone.Tap(FilterIcon);
+            if (facility != null) phone.Pick("Cedar Grove", facility);
+            if (range != null) phone.Tap(range);
+            phone.Tap("APPLY");
+            return phone.Show();
+        }
+
         /// <summary>The screen with icon-font glyphs (private-use characters) left out.</summary>
         public static string Plain(string screen) =>
             new string(screen.Where(c => c < '\uE000' || c > '\uF8FF').ToArray());

@@ -84,12 +84,12 @@ namespace Quavenor.Tests
             var phone = AppOnPhone.Open("Apps", "PROGRESS NOTES LOOKUP");
             var day = phone.Show();
 
-            phone.Tap("\uF236");
+            phone.Tap(AppOnPhone.FilterIcon);
             phone.Tap("3 Days");
             phone.Tap("APPLY");
             var threeDays = phone.Show();
 
-            phone.Tap("\uF236");
+            phone.Tap(AppOnPhone.FilterIcon);
             phone.Tap("\uF417");
             phone.Tap("All");
             phone.Tap("Therapy");
@@ -127,7 +127,7 @@ namespace Quavenor.Tests
             AppOnPhone.StopServers();
             phone.Tap("RESIDENT LOOKUP");
 
-            phone.Tap("\uF236");
+            phone.Tap(AppOnPhone.FilterIcon);
 
             var screen = phone.Show();
             Assert.StartsWith("== Resident Lookup ==", screen);

@@ -4,19 +4,7 @@ namespace Quavenor.Tests
 {
     public class CensusReportTests
     {
-        private const string FilterIcon = "\uF236";
         private const string CloseFilter = "\uF156";
-
-
-        /// <summary>Opens the Filter on the report, picks the facility and range, and applies them.</summary>
-        private static string Filter(PhoneHost.Phone phone, string facility, string range)
-        {
-            phone.Tap(FilterIcon);
-            if (facility != null) phone.Pick("Cedar Grove", facility);
-            phone.Tap(range);
-            phone.Tap("APPLY");
-            return phone.Show();
-        }
 
         [Theory]
         [InlineData(AppOnPhone.Manager, "Staffing", "No Modules")]
@@ -61,8 +49,8 @@ namespace Quavenor.Tests
             var phone = AppOnPhone.Open("Reports", "Census", "ADMISSIONS");
             Assert.Contains("Sutton, Louis\nNew Admission", phone.Show());
 
-            var yesterday = Filter(phone, null, "Yesterday");
-            var mapleRidgeToday = Filter(phone, "Maple Ridge", "Today");
+            var yesterday = AppOnPhone.Filter(phone, null, "Yesterday");
+            var mapleRidgeToday = AppOnPhone.Filter(phone, "Maple Ridge", "Today");
 
             Assert.Contains("Lawson, Kathleen\nReadmission\nMedicare A", yesterday);
             Assert.DoesNotContain("Sutton, Louis", yesterday);
@@ -75,7 +63,7 @@ namespace Quavenor.Tests
         {
             var phone = AppOnPhone.Open("Reports", "Census", "DISCHARGES");
 
-            var screen = Filter(phone, null, "Yesterday");
+            var screen = AppOnPhone.Filter(phone, null, "Yesterday");
 
             Assert.Contains("Turner, Olive", screen);
             Assert.Contains("Mercy General Hospital", screen);
@@ -87,7 +75,7 @@ namespace Quavenor.Tests
             var phone = AppOnPhone.Open("Reports", "Census", "HOSPITAL TRANSFERS");
             var threeDays = phone.Show();
 
-            var mapleRidge = Filter(phone, "Maple Ridge", "7 Days");
+            var mapleRidge = AppOnPhone.Filter(phone, "Maple Ridge", "7 Days");
 
             Assert.Contains("Turner, Olive", threeDays);
             Assert.Contains("Dawson, Gloria", threeDays);
@@ -96,7 +84,7 @@ namespace Quavenor.Tests
             Assert.DoesNotContain("Turner, Olive", mapleRidge);
 
             // No transfer of Maple Ridge in the last 24 hours, and mostly none at all: the rows of 7 Days go.
-            Assert.DoesNotContain("Pierce, Clara", Filter(phone, null, "24 Hours"));
+            Assert.DoesNotContain("Pierce, Clara", AppOnPhone.Filter(phone, null, "24 Hours"));
         }
 
         [Fact]
@@ -118,8 +106,8 @@ namespace Quavenor.Tests
         {
             var phone = AppOnPhone.Open("Reports", "Census", "DAILY CENSUS");
 
-            var willowCreek = Filter(phone, "Willow Creek", "Today");
-            phone.Tap(FilterIcon);
+            var willowCreek = AppOnPhone.Filter(phone, "Willow Creek", "Today");
+            phone.Tap(AppOnPhone.FilterIcon);
             phone.Pick("Willow Creek", "Cedar Grove");
             phone.Tap("APPLY");
 
@@ -133,7 +121,7 @@ namespace Quavenor.Tests
             var phone = AppOnPhone.Open("Reports", "Census", "ADMISSIONS");
             var before = phone.Show();
 
-            phone.Tap(FilterIcon);
+            phone.Tap(AppOnPhone.FilterIcon);
             phone.Tap("Yesterday");
             phone.Tap(CloseFilter);
 

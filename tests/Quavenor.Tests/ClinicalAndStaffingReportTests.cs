@@ -6,18 +6,6 @@ namespace Quavenor.Tests
 {
     public class ClinicalAndStaffingReportTests
     {
-        private const string FilterIcon = "\uF236";
-
-        /// <summary>Opens the Filter on the report, picks the facility and range if given, and applies them.</summary>
-        private static string Filter(PhoneHost.Phone phone, string facility, string range)
-        {
-            phone.Tap(FilterIcon);
-            if (facility != null) phone.Pick("Cedar Grove", facility);
-            if (range != null) phone.Tap(range);
-            phone.Tap("APPLY");
-            return AppOnPhone.Plain(phone.Show());
-        }
-
         [Fact]
         public void DailyLaborLoadsOnFirstOpenWithGroupsCategoriesAndEmployees()
         {
@@ -46,7 +34,7 @@ namespace Quavenor.Tests
             var phone = AppOnPhone.Open("Reports", "Clinical", "ABNORMAL VITALS");
             Assert.Contains("Irwin, Bernard", phone.Show());
 
-            phone.Tap("\uF236");
+            phone.Tap(AppOnPhone.FilterIcon);
             phone.Tap("\uF417");
             phone.Tap("All");
             phone.Tap("Temperature");
@@ -80,7 +68,7 @@ namespace Quavenor.Tests
         {
             var phone = AppOnPhone.Open("Reports", "Staffing", "DAILY LABOR");
 
-            Filter(phone, "Maple Ridge", null);
+            AppOnPhone.Filter(phone, "Maple Ridge", null);
 
             ReportDailyLaborViewModel report = null;
             phone.Run(() => report = (ReportDailyLaborViewModel)((NavigationPage)Application.Current.MainPage).CurrentPage.BindingContext);
@@ -115,7 +103,7 @@ namespace Quavenor.Tests
             var phone = AppOnPhone.Open("Reports", "Clinical", "ABNORMAL VITALS");
             var day = phone.Show();
 
-            var threeDays = Filter(phone, null, "3 Days");
+            var threeDays = AppOnPhone.Filter(phone, null, "3 Days");
 
             Assert.DoesNotContain("Keller, Harold", day);
             Assert.Contains("Keller, Harold", threeDays);
@@ -126,7 +114,7 @@ namespace Quavenor.Tests
         {
             var phone = AppOnPhone.Open("Reports", "Clinical", "ABNORMAL VITALS");
 
-            var screen = Filter(phone, "Willow Creek", null);
+            var screen = AppOnPhone.Filter(phone, "Willow Creek", null);
 
             Assert.DoesNotContain("(busy)", screen);
             Assert.DoesNotContain("Irwin, Bernard", screen);
