@@ -49,7 +49,7 @@ namespace Quavenor.Views
                             ViewModel,
                             vm => vm.IsDataLoaded,
                             view => view.ActivityIndicator.IsVisible,
-                            value => Util.ViewModelToViewConverterFunc(value))
+                            Util.ViewModelToViewConverterFunc)
                         .DisposeWith(disposableRegistration);
 
                     // The error layout, scroll view and no-access template are each driven by

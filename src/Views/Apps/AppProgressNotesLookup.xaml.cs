@@ -106,8 +106,8 @@ namespace Quavenor.Views.Apps
             // Tapped items are cast with "as", so a non-ProgressNoteDto item reaches the command
             // as null. Subscribe is needed because a ReactiveCommand's Execute returns a cold
             // observable that does nothing until subscribed.
-            var apps = e.Item as ProgressNoteDto;
-            ((AppProgressNotesLookupViewModel)BindingContext).SelectProgressNoteCommand.Execute(apps).Subscribe();
+            var progressNote = e.Item as ProgressNoteDto;
+            ((AppProgressNotesLookupViewModel)BindingContext).SelectProgressNoteCommand.Execute(progressNote).Subscribe();
         }
         
         /// <summary>

@@ -31,7 +31,7 @@ namespace Quavenor.Views.Apps
                 this.OneWayBind(ViewModel,
                                 vm => vm.NoApps,
                                 view => view.ScrollView.IsVisible,
-                                (value => Util.ViewModelToViewConverterFunc(value)))
+                                Util.ViewModelToViewConverterFunc)
                     .DisposeWith(disposableRegistration);
                 
                 this.OneWayBind(ViewModel,

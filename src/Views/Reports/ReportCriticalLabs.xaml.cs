@@ -54,7 +54,7 @@ namespace Quavenor.Views.Reports
           
         void LoadLabOrder(object sender, EventArgs eventArgs) 
         {
-            string patientName, reportedtDate;
+            string patientName, reportedDate;
             bool expanded;
 
             try
@@ -71,7 +71,7 @@ namespace Quavenor.Views.Reports
                 var lblReportedDate = (Label)header.Children.ToList()[1];
 
                 patientName = lblFullName.Text;
-                reportedtDate = lblReportedDate.Text;
+                reportedDate = lblReportedDate.Text;
 
                 // IsExpanded still holds the pre-tap state here, so negating it gives the state
                 // after this tap.
@@ -84,7 +84,7 @@ namespace Quavenor.Views.Reports
             }
 
             // Only expansions with both labels filled are tracked; collapses are ignored.
-            if (!expanded || patientName == null || reportedtDate == null)
+            if (!expanded || patientName == null || reportedDate == null)
                 return;
 
             var analyticsData = new Dictionary<string, string> {
@@ -93,7 +93,7 @@ namespace Quavenor.Views.Reports
                 { "Client", App.ClientCode },
                 { "SelectedFacility", App.SelectedFacility },
                 { "Resident Name", patientName },
-                { "Reported Date", reportedtDate}
+                { "Reported Date", reportedDate}
             };
             Analytics.TrackEvent("Tabs - Reports - Critical Labs Screen - Lab Order", analyticsData);
         }

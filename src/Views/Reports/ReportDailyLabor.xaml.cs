@@ -59,9 +59,9 @@ namespace Quavenor.Views.Reports
                 // changing the header template's nesting breaks this cast.
                 var expander = (Xamarin.CommunityToolkit.UI.Views.Expander) grid.Parent.Parent;
                 // The first child must be the inner grid whose first child is the category label.
-                var goToDeptGrid = (Grid) grid.Children.ToList()[0];
+                var categoryGrid = (Grid) grid.Children.ToList()[0];
                 
-                labelText = ((Label) goToDeptGrid.Children[0] as Label)?.Text;
+                labelText = ((Label) categoryGrid.Children[0]).Text;
                 // The tap is treated as opening the category when the expander is not yet expanded
                 // at tap time, so the event is recorded on open, not on close.
                 isCollapsed = !expander.IsExpanded;

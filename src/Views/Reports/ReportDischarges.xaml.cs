@@ -30,7 +30,7 @@ namespace Quavenor.Views.Reports
 
                 // The activity indicator shows while data is loading, so IsDataLoaded is passed
                 // through the converter before it sets visibility.
-                this.OneWayBind(ViewModel , vm => vm.IsDataLoaded, view => view.ActivityIndicator.IsVisible, x => ViewModelToViewConverterFunc(x))
+                this.OneWayBind(ViewModel, vm => vm.IsDataLoaded, view => view.ActivityIndicator.IsVisible, ViewModelToViewConverterFunc)
                     .DisposeWith(disposableRegistration);
 
                 this.OneWayBind(ViewModel, vm => vm.Error, view => view.ErrorLayout.IsVisible)

@@ -104,7 +104,7 @@ namespace Quavenor.Views.Reports
                 {"Resident", residentName}
             };
 
-            Analytics.TrackEvent($"Tabs - Reports - O2 Sats Screen - Resident",  eventTrack);
+            Analytics.TrackEvent("Tabs - Reports - O2 Sats Screen - Resident", eventTrack);
         }
     }
 }

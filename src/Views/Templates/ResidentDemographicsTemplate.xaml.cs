@@ -28,18 +28,18 @@ namespace Quavenor.Views.Templates
 
         private static void ResidentPropertyChanged(BindableObject bindable, object oldValue, object newValue)
         {
-            var dTemplate = (ResidentDemographicsTemplate) bindable;
+            var template = (ResidentDemographicsTemplate) bindable;
             var resident = (ResidentDto) newValue;
             // A null resident clears every field and hides the optional ones instead of throwing.
-            dTemplate.Location.Text = resident == null ? string.Empty : resident.Location;
-            dTemplate.Location.IsVisible = resident != null && !(string.IsNullOrEmpty(resident.Location));
-            dTemplate.Gender.Value = resident == null ? string.Empty : resident.Gender;
-            dTemplate.Dob.Value = resident == null ? string.Empty : resident.Dob.ToShortDateString();
-            dTemplate.Age.Value = resident == null ? string.Empty : resident.Age.ToString();
-            dTemplate.DeceasedDate.Value = resident == null ? string.Empty : resident.DeceasedDate.ToString("MM/dd/yyyy hh:mm tt");
+            template.Location.Text = resident == null ? string.Empty : resident.Location;
+            template.Location.IsVisible = resident != null && !(string.IsNullOrEmpty(resident.Location));
+            template.Gender.Value = resident == null ? string.Empty : resident.Gender;
+            template.Dob.Value = resident == null ? string.Empty : resident.Dob.ToShortDateString();
+            template.Age.Value = resident == null ? string.Empty : resident.Age.ToString();
+            template.DeceasedDate.Value = resident == null ? string.Empty : resident.DeceasedDate.ToString("MM/dd/yyyy hh:mm tt");
             // The Exp Date column's width is bound to this IsVisible, so hiding it also collapses
             // grid column 3.
-            dTemplate.DeceasedDate.IsVisible = resident?.IsExpired ?? false;
+            template.DeceasedDate.IsVisible = resident?.IsExpired ?? false;
             // A fresh recognizer is built on every change so its CommandParameter carries this
             // resident's number, not the one from an earlier binding.
             var tapGestureRecognizer = new TapGestureRecognizer();
@@ -55,27 +55,27 @@ namespace Quavenor.Views.Templates
                 };
             }
 
-            dTemplate.PhysicianName.Text = resident == null ? string.Empty : resident.PhysicianName;
+            template.PhysicianName.Text = resident == null ? string.Empty : resident.PhysicianName;
             // The "Primary Physician" caption follows PhysicianNumber, while the name row follows
             // PhysicianName, so the caption can show without a name or hide under one.
-            dTemplate.PhysicianNameLabel.IsVisible = !string.IsNullOrEmpty(resident?.PhysicianNumber);
-            dTemplate.PhysicianLayout.IsVisible = resident != null && !string.IsNullOrEmpty(resident.PhysicianName);
-            dTemplate.PhysicianNumberIcon.IsVisible = !string.IsNullOrEmpty(resident?.PhysicianNumber);
+            template.PhysicianNameLabel.IsVisible = !string.IsNullOrEmpty(resident?.PhysicianNumber);
+            template.PhysicianLayout.IsVisible = resident != null && !string.IsNullOrEmpty(resident.PhysicianName);
+            template.PhysicianNumberIcon.IsVisible = !string.IsNullOrEmpty(resident?.PhysicianNumber);
             // Clearing before the conditional add keeps one tap handler per resident; without it
             // each Resident change would stack another recognizer and a tap could place several
             // calls.
-            dTemplate.PhysicianLayout.GestureRecognizers.Clear();
+            template.PhysicianLayout.GestureRecognizers.Clear();
             if (!string.IsNullOrEmpty(resident?.PhysicianNumber))
             {
-                dTemplate.PhysicianLayout.GestureRecognizers.Add(tapGestureRecognizer);
+                template.PhysicianLayout.GestureRecognizers.Add(tapGestureRecognizer);
             }
-            dTemplate.PayerType.Value = resident == null ? string.Empty : resident.PayerType;
-            dTemplate.AdmissionDate.Value = resident == null ? string.Empty : resident.AdmissionDate.ToShortDateString();
-            dTemplate.LengthOfStay.Value = resident == null ? string.Empty : resident.LengthOfStayDays;
-            dTemplate.DischargedDate.Value = resident == null ? string.Empty : resident.DischargeDate.ToShortDateString();
+            template.PayerType.Value = resident == null ? string.Empty : resident.PayerType;
+            template.AdmissionDate.Value = resident == null ? string.Empty : resident.AdmissionDate.ToShortDateString();
+            template.LengthOfStay.Value = resident == null ? string.Empty : resident.LengthOfStayDays;
+            template.DischargedDate.Value = resident == null ? string.Empty : resident.DischargeDate.ToShortDateString();
             // DateTime.MinValue marks "no discharge"; without this check an undischarged resident
             // would show a default-date discharge.
-            dTemplate.DischargedDate.IsVisible = resident != null && resident.DischargeDate != DateTime.MinValue;
+            template.DischargedDate.IsVisible = resident != null && resident.DischargeDate != DateTime.MinValue;
         }
 
         public ResidentDemographicsTemplate()

@@ -35,9 +35,9 @@ namespace Quavenor.Views.Templates
 
 		private static void ValuePropertyChanged(BindableObject bindable, object oldValue, object newValue)
 		{
-			var templateBuilder = (bindable as TextWithLabelLightTemplate);
+			var template = bindable as TextWithLabelLightTemplate;
 			// A null value clears the label's text, and the getter then returns null.
-			templateBuilder.ValueLabel.Text = newValue?.ToString();
+			template.ValueLabel.Text = newValue?.ToString();
 		}
 		
 		public string Description
@@ -51,8 +51,8 @@ namespace Quavenor.Views.Templates
 		{
 			// The cast is unchecked with "as"; this callback is registered only on this type's own
 			// property.
-			var templateBuilder = (bindable as TextWithLabelLightTemplate);
-			templateBuilder.DescriptionLabel.Text = newValue?.ToString();
+			var template = bindable as TextWithLabelLightTemplate;
+			template.DescriptionLabel.Text = newValue?.ToString();
 		}
 
 	}

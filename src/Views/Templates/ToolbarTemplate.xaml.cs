@@ -39,7 +39,7 @@ namespace Quavenor.Views.Templates
         /// </summary>
         void FacilityPickerTapped(object sender, EventArgs e)
         {
-            Device.BeginInvokeOnMainThread(new Action(() =>
+            Device.BeginInvokeOnMainThread(() =>
             {
                 if (FacilityPicker.IsFocused)
                 {
@@ -47,7 +47,7 @@ namespace Quavenor.Views.Templates
                 }
 
                 FacilityPicker.Focus();
-            }));
+            });
 
         }
     }
