@@ -181,7 +181,7 @@ namespace Quavenor.ViewModels
             await NavigationService.GoBackAsync(navigationParameters, true);
         }
 
-        void OnRemoveKeywordCommandExecuted(string obj)
+        void OnRemoveKeywordCommandExecuted(string noteType)
         {
             // At least one note type must stay checked. If only one is checked, removing it does
             // nothing, so the filter never becomes empty.
@@ -191,10 +191,10 @@ namespace Quavenor.ViewModels
             // WhenAnyValue on NoteTypesList fires only when the property gets a new collection.
             // That is what refreshes ShowAllNoteTypes.
             NoteTypesList = new ObservableCollection<MultiSelectItem>(
-                NoteTypesList.Select(x => new MultiSelectItem(x.Text, x.Text != obj && x.IsChecked)).ToList());
+                NoteTypesList.Select(x => new MultiSelectItem(x.Text, x.Text != noteType && x.IsChecked)).ToList());
         }
 
-        void OnRemoveVitalTypeCommandExecuted(string obj)
+        void OnRemoveVitalTypeCommandExecuted(string vitalType)
         {
             // At least one vital type must stay checked, so removing the last checked one does
             // nothing.
@@ -203,7 +203,7 @@ namespace Quavenor.ViewModels
             // The list is replaced rather than edited in place, so the VitalTypesList observer
             // runs and updates ShowAllVitalTypes.
             VitalTypesList = new ObservableCollection<MultiSelectItem>(
-                VitalTypesList.Select(x => new MultiSelectItem(x.Text, x.Text != obj && x.IsChecked)).ToList());
+                VitalTypesList.Select(x => new MultiSelectItem(x.Text, x.Text != vitalType && x.IsChecked)).ToList());
         }
 
         void SetTapDateRangeCommand()

@@ -22,7 +22,7 @@ namespace Quavenor.ViewModels.Apps
     public class AppProgressNotesLookupViewModel : NavigationViewModelBase
     {
         private IDisposable _facilityDisposable;
-        private List<IDisposable> _residentServiceDisposableList;
+        private List<IDisposable> _clinicalServiceDisposableList;
 
         private IAppCenterService AppCenterService { get; }
         private IClinicalService ClinicalService { get; }
@@ -45,7 +45,7 @@ namespace Quavenor.ViewModels.Apps
         public ObservableCollection<ProgressNoteDto> SearchResults { get; set; }
 
         [Reactive]
-        public ObservableCollection<ProgressNoteDto> ResidentsList { get; set; }
+        public ObservableCollection<ProgressNoteDto> ProgressNotesList { get; set; }
 
         [Reactive]
         public bool Error { get; private set; }
@@ -93,11 +93,11 @@ namespace Quavenor.ViewModels.Apps
             IClinicalService clinicalService)
         {
             SearchResults = new ObservableCollection<ProgressNoteDto>();
-            ResidentsList = new ObservableCollection<ProgressNoteDto>();
+            ProgressNotesList = new ObservableCollection<ProgressNoteDto>();
             SelectedKeywordList = new ObservableCollection<string>();
             PredefinedKeywordList = new ObservableCollection<string>();
             NoteTypesList = new ObservableCollection<MultiSelectItem>();
-            _residentServiceDisposableList = new List<IDisposable>();
+            _clinicalServiceDisposableList = new List<IDisposable>();
 
             AppCenterService = appCenterService;
             NavigationService = navigationService;
@@ -105,7 +105,7 @@ namespace Quavenor.ViewModels.Apps
             ClinicalService = clinicalService;
 
             SelectProgressNoteCommand = ReactiveCommand.CreateFromTask<ProgressNoteDto, INavigationResult>(
-                resident => ExecuteSelectResidentCommand(resident));
+                progressNote => ExecuteSelectProgressNoteCommand(progressNote));
             RetryCommand = new Command(ExecuteRefreshCommand);
             SearchCommand = new Command(ExecuteSearchCommand);
 
@@ -191,13 +191,13 @@ namespace Quavenor.ViewModels.Apps
         {
             Error = false;
             IsDataLoaded = false;
-            // The list is cleared in place and not replaced, so the ResidentsList observer does
+            // The list is cleared in place and not replaced, so the ProgressNotesList observer does
             // not fire. The old SearchResults stay visible until new data arrives.
-            ResidentsList.Clear();
+            ProgressNotesList.Clear();
             SubscribeToLoadData();
         }
 
-        private Task<INavigationResult> ExecuteSelectResidentCommand(ProgressNoteDto progressNote)
+        private Task<INavigationResult> ExecuteSelectProgressNoteCommand(ProgressNoteDto progressNote)
         {
             var parameters = new NavigationParameters { { "ProgressNoteId", progressNote } };
             return NavigationService.NavigateAsync("ProgressNoteDetail", parameters);
@@ -214,7 +214,7 @@ namespace Quavenor.ViewModels.Apps
         private IEnumerable<ProgressNoteDto> FilterNoteTypes()
         {
             var selectedNoteTypes = NoteTypesList.Where(x => x.IsChecked).Select(x => x.Text);
-            return ResidentsList.Where(x => selectedNoteTypes.Contains(x.ProgressNoteType));
+            return ProgressNotesList.Where(x => selectedNoteTypes.Contains(x.ProgressNoteType));
         }
 
         private void SetUpObservables()
@@ -264,13 +264,13 @@ namespace Quavenor.ViewModels.Apps
             // The loader observable is true while a load is in progress, so IsDataLoaded is its
             // negation.
             this.WhenAnyObservable(vm => vm.ClinicalService.ClinicalProgressNotesByEntityLoader)
-                .Select(residentsLoader => !residentsLoader)
+                .Select(progressNotesLoader => !progressNotesLoader)
                 .ObserveOn(RxApp.MainThreadScheduler)
                 .Do(x => IsDataLoaded = x)
                 .Subscribe();
 
-            _residentServiceDisposableList.Add(this.WhenAnyObservable(vm => vm.ClinicalService.ClinicalProgressNotesByEntityError)
-                .Select(residentsListError => !String.IsNullOrEmpty(residentsListError))
+            _clinicalServiceDisposableList.Add(this.WhenAnyObservable(vm => vm.ClinicalService.ClinicalProgressNotesByEntityError)
+                .Select(progressNotesError => !String.IsNullOrEmpty(progressNotesError))
                 .ObserveOn(RxApp.MainThreadScheduler)
                 .Do(x => Error = x)
                 .Subscribe());
@@ -282,24 +282,24 @@ namespace Quavenor.ViewModels.Apps
                     Device.BeginInvokeOnMainThread(() =>
                     {
                         // Replacing the collection rather than editing it is what fires the
-                        // ResidentsList observer, which rebuilds keywords, note types and
+                        // ProgressNotesList observer, which rebuilds keywords, note types and
                         // SearchResults. Adding items to the existing collection would change
                         // nothing downstream.
-                        ResidentsList = new ObservableCollection<ProgressNoteDto>(x);
+                        ProgressNotesList = new ObservableCollection<ProgressNoteDto>(x);
                     });
                 })
                 .ObserveOn(RxApp.MainThreadScheduler)
                 .Subscribe();
 
-            this.WhenAnyValue(vm => vm.ResidentsList)
+            this.WhenAnyValue(vm => vm.ProgressNotesList)
                 .Where(x => x != null && x.Count > 0)
                 .Do(x =>
                 {
-                    SearchResults = new ObservableCollection<ProgressNoteDto>(ResidentsList);
+                    SearchResults = new ObservableCollection<ProgressNoteDto>(ProgressNotesList);
 
                     // KeyWords holds a comma-separated list for each note. The keywords from all
                     // notes are lowercased, made distinct and sorted to form the suggestion list.
-                    var keywords = ResidentsList.Select(pn => pn.KeyWords).Where(kw => !string.IsNullOrEmpty(kw));
+                    var keywords = ProgressNotesList.Select(pn => pn.KeyWords).Where(kw => !string.IsNullOrEmpty(kw));
                     var wordsList = new List<string>();
                     foreach (var keyword in keywords)
                     {
@@ -308,7 +308,7 @@ namespace Quavenor.ViewModels.Apps
 
                     PredefinedKeywordList = new ObservableCollection<string>(wordsList.Select(kw => kw.ToLower()).Distinct().OrderBy(kw => kw));
 
-                    var noteTypes = ResidentsList.Select(pn => pn.ProgressNoteType).Distinct().ToList();
+                    var noteTypes = ProgressNotesList.Select(pn => pn.ProgressNoteType).Distinct().ToList();
                     // If every note type is checked, or the list is empty as on the first load,
                     // every type from the new data is added checked by default. A partial
                     // selection is carried over by matching on Text, and types that are new in
@@ -348,9 +348,9 @@ namespace Quavenor.ViewModels.Apps
 
         private void FilterList()
         {
-            var filteredResidentsByNoteType = FilterNoteTypes().ToList();
+            var filteredByNoteType = FilterNoteTypes().ToList();
             SearchResults = new ObservableCollection<ProgressNoteDto>(
-                FilterListBySelectedKeywords(filteredResidentsByNoteType));
+                FilterListBySelectedKeywords(filteredByNoteType));
         }
 
         private IEnumerable<ProgressNoteDto> FilterListBySelectedKeywords(List<ProgressNoteDto> list)
@@ -373,7 +373,7 @@ namespace Quavenor.ViewModels.Apps
                     .Where(term => progressNoteDto.NoteText != null && progressNoteDto.NoteText.ToLower().Split(' ')
                         .Select(Util.TrimPunctuation).Contains(term.ToLower()));
 
-                // This writes SelectedKeyWords onto the shared DTOs in ResidentsList, so each
+                // This writes SelectedKeyWords onto the shared DTOs in ProgressNotesList, so each
                 // filter pass overwrites the previous result on those same objects.
                 progressNoteDto.SelectedKeyWords = matchTerms.Distinct().ToArray();
             }
@@ -433,9 +433,9 @@ namespace Quavenor.ViewModels.Apps
 
         private void GetParams(IParameters parameters)
         {
-            var newFacility = false;
-            var newDateRange = false;
-            var newNoteType = false;
+            var facilityChanged = false;
+            var dateRangeChanged = false;
+            var noteTypesChanged = false;
 
             if (parameters.ContainsKey("SelectedFacility"))
             {
@@ -443,9 +443,9 @@ namespace Quavenor.ViewModels.Apps
                 // The filter screen returns the facility's name, not the object itself, so it is
                 // looked up again by FacName. If no facility has that name, Find returns null and
                 // the next line throws.
-                var newFacilityDto = FacilitiesService.GetFacilities().Value.Find(x => x.FacName == (string)parameters["SelectedFacility"]);
-                newFacility = oldFacility.DW_EntityID != newFacilityDto.DW_EntityID;
-                SelectedFacility = newFacilityDto;
+                var newFacility = FacilitiesService.GetFacilities().Value.Find(x => x.FacName == (string)parameters["SelectedFacility"]);
+                facilityChanged = oldFacility.DW_EntityID != newFacility.DW_EntityID;
+                SelectedFacility = newFacility;
             }
 
             if (parameters.ContainsKey("DateRangeList"))
@@ -453,7 +453,7 @@ namespace Quavenor.ViewModels.Apps
                 var newDateRangeList = (ObservableCollection<DateRangeItem>)parameters["DateRangeList"];
                 string newDateRangeSelected = newDateRangeList.First(x => x.IsSelected).Name;
                 string oldDateRangeSelected = DateRanges.First(x => x.IsSelected).Name;
-                newDateRange = newDateRangeSelected != oldDateRangeSelected;
+                dateRangeChanged = newDateRangeSelected != oldDateRangeSelected;
                 DateRanges = newDateRangeList;
             }
 
@@ -467,12 +467,12 @@ namespace Quavenor.ViewModels.Apps
                 if (oldNoteTypesList.Any(note =>
                     newNoteTypesList.First(x => x.Text == note.Text).IsChecked != note.IsChecked))
                 {
-                    newNoteType = true;
+                    noteTypesChanged = true;
                 }
                 NoteTypesList = new ObservableCollection<MultiSelectItem>(newNoteTypesList);
             }
 
-            if (newDateRange || newFacility || newNoteType)
+            if (dateRangeChanged || facilityChanged || noteTypesChanged)
             {
                 AppCenterService.TrackEvent("Apps - Progress Notes Lookup Screen - Filter Progress Notes",
                     new Dictionary<string, string>
@@ -485,11 +485,11 @@ namespace Quavenor.ViewModels.Apps
 
             // A facility or date range change needs a new load from the server. A note type change
             // only refilters the data already loaded.
-            if (newDateRange || newFacility)
+            if (dateRangeChanged || facilityChanged)
             {
                 SubscribeToLoadData();
             }
-            else if (newNoteType)
+            else if (noteTypesChanged)
             {
                 FilterList();
             }

@@ -291,7 +291,7 @@ namespace Quavenor.ViewModels.Apps
              var isFacilitySelectionChanged = false;
              if (parameters.ContainsKey("SelectedFacility"))
              {
-                 var temp = SelectedFacility;
+                 var previousFacility = SelectedFacility;
                  // The filter page returns the facility name, and it is matched against the known
                  // facilities by FacName. An unknown name gives null, and the following line would
                  // then throw.
@@ -301,7 +301,7 @@ namespace Quavenor.ViewModels.Apps
                      .Find(x => x.FacName == (string) parameters["SelectedFacility"]);
                  // Only a different DW_EntityID counts as a change, so picking the same facility
                  // again causes no event and no reload.
-                 isFacilitySelectionChanged = temp.DW_EntityID != facility.DW_EntityID;
+                 isFacilitySelectionChanged = previousFacility.DW_EntityID != facility.DW_EntityID;
                  SelectedFacility = facility;
              }
 

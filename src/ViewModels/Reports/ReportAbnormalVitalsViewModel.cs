@@ -200,7 +200,7 @@ namespace Quavenor.ViewModels.Reports
                 var newVitalTypesList = (MultiSelectItem[]) parameters["VitalTypesList"];
                 // Any checkbox whose state differs from the current list counts as a change. Each
                 // current Text must exist in the returned array, or First throws.
-                if (vitalTypes.Any(note => newVitalTypesList.First(x => x.Text == note.Text).IsChecked != note.IsChecked))
+                if (vitalTypes.Any(vitalType => newVitalTypesList.First(x => x.Text == vitalType.Text).IsChecked != vitalType.IsChecked))
                 {
                     isVitalTypesNew = true;
                 }
@@ -288,7 +288,7 @@ namespace Quavenor.ViewModels.Reports
                 .Subscribe();
 
             this.WhenAnyObservable(vm => vm.ClinicalService.ClinicalAbnormalVitalsError)
-                .Select(clinicalCriticalVitalsError => !string.IsNullOrEmpty(clinicalCriticalVitalsError))
+                .Select(clinicalAbnormalVitalsError => !string.IsNullOrEmpty(clinicalAbnormalVitalsError))
                 .ObserveOn(RxApp.MainThreadScheduler)
                 .Do(x => { Error = x; })
                 .Subscribe();
@@ -351,9 +351,9 @@ namespace Quavenor.ViewModels.Reports
         private IEnumerable<AbnormalVitalsResidentListItem> CreateListByResident(IEnumerable<AbnormalVitalDto> list)
         {
             // DistinctBy keeps the first reading of each resident to build the header item.
-            var listByResident = list.DistinctBy(res => res.ResidentId)
+            var listByResident = list.DistinctBy(vital => vital.ResidentId)
                 .Select(vitalDto => new AbnormalVitalsResidentListItem(vitalDto))
-                .OrderBy(res => res.ResidentFullName)
+                .OrderBy(resident => resident.ResidentFullName)
                 .ToList();
 
             listByResident.ForEach(resident =>
@@ -415,9 +415,9 @@ namespace Quavenor.ViewModels.Reports
             var selectedVitalTypes = VitalTypesList.Where(x => x.IsChecked).Select(x => x.Text);
 
             var filteredList = listByResident.ToList();
-            foreach (var res in filteredList)
+            foreach (var resident in filteredList)
             {
-                res.AbnormalVitalsListItems = new List<AbnormalVitalsListItem>(res.AbnormalVitalsListItems
+                resident.AbnormalVitalsListItems = new List<AbnormalVitalsListItem>(resident.AbnormalVitalsListItems
                     .Where(x => selectedVitalTypes.Contains(x.Type)));
             }
 

@@ -235,7 +235,7 @@ namespace Quavenor.ViewModels.Reports
                 if (AdmissionsByResidentList != null &&
                     AdmissionsByResidentList.Count != 0)
                 {
-                    var selectedItems = AdmissionsByResidentList.Where(payer => payer.EntityId == SelectedFacility.DW_EntityID);
+                    var selectedItems = AdmissionsByResidentList.Where(admission => admission.EntityId == SelectedFacility.DW_EntityID);
 
                     AdmissionsByResidentSelectedList =
                    new ObservableCollection<AdmissionsByResidentDto>(selectedItems);
@@ -335,11 +335,11 @@ namespace Quavenor.ViewModels.Reports
 
                 // This is the name selected in the list returned by the filter page. It is
                 // compared with the current selection before DateRanges is replaced.
-                var oldSelectedDateRange = newSelectedDateRange.First(x => x.IsSelected).Name;
+                var newDateRangeName = newSelectedDateRange.First(x => x.IsSelected).Name;
 
-                var curSelectedDateRange = DateRanges.First(x => x.IsSelected).Name;
+                var currentDateRangeName = DateRanges.First(x => x.IsSelected).Name;
 
-                dateRangeChanged = oldSelectedDateRange != curSelectedDateRange;
+                dateRangeChanged = newDateRangeName != currentDateRangeName;
 
                 DateRanges = newSelectedDateRange;
             }

@@ -308,8 +308,8 @@ namespace Quavenor.ViewModels.Reports
             if (parameters.ContainsKey("SelectedFacility"))
             {
                 var currentFacility = SelectedFacility;
-                var operationList = FacilitiesService.GetFacilities().Value;
-                var selectedFacility = operationList.Find(x => x.FacName == (string) parameters["SelectedFacility"]);
+                var facilities = FacilitiesService.GetFacilities().Value;
+                var selectedFacility = facilities.Find(x => x.FacName == (string) parameters["SelectedFacility"]);
 
                 // The facility name sent back by the filter page must match a FacName in the
                 // loaded facilities, and a facility must already be selected. Otherwise this
@@ -322,11 +322,11 @@ namespace Quavenor.ViewModels.Reports
             if (parameters.ContainsKey("DateRangeList"))
             {
                 var newDateRanges = (ObservableCollection<DateRangeItem>) parameters["DateRangeList"];
-                var currentName = newDateRanges.First(x => x.IsSelected).Name;
+                var newName = newDateRanges.First(x => x.IsSelected).Name;
                 var oldName = DateRanges.First(x => x.IsSelected).Name;
                 // The range is compared by Name only, so a returned copy with the same selection
                 // does not trigger a reload.
-                dateRangeChanged = currentName != oldName;
+                dateRangeChanged = newName != oldName;
                 DateRanges = newDateRanges;
             }
 

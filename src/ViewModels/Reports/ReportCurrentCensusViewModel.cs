@@ -205,22 +205,22 @@ namespace Quavenor.ViewModels.Reports
 
                 // Percent fields are taken as fractions and truncated toward zero, e.g. 0.876
                 // gives 87 and shows as "87%".
-                var flowARingBallTotal = (int) (summary.ActualCensusPercent * 100);
-                var flowBRingBallTotal = (int) (summary.MedicareCensusPercent * 100);
-                var flowCRingBallTotal = (int) (summary.QMixCensusPercent * 100);
+                var actualPercent = (int) (summary.ActualCensusPercent * 100);
+                var medicarePercent = (int) (summary.MedicareCensusPercent * 100);
+                var qMixPercent = (int) (summary.QMixCensusPercent * 100);
 
-                RingSeries.Add(new FlowRingData(flowARingBallTotal,
-                    $"{flowARingBallTotal}%",
+                RingSeries.Add(new FlowRingData(actualPercent,
+                    $"{actualPercent}%",
                     "Actual",
                     (Color) Application.Current.Resources["LogoTriadicGreenColor"]
                 ));
-                RingSeries.Add(new FlowRingData(flowBRingBallTotal,
-                    $"{flowBRingBallTotal}%",
+                RingSeries.Add(new FlowRingData(medicarePercent,
+                    $"{medicarePercent}%",
                     "Medicare",
                     (Color) Application.Current.Resources["LogoDarkBlueColor"]
                 ));
-                RingSeries.Add(new FlowRingData(flowCRingBallTotal,
-                    $"{flowCRingBallTotal}%",
+                RingSeries.Add(new FlowRingData(qMixPercent,
+                    $"{qMixPercent}%",
                     "QMix",
                     (Color) Application.Current.Resources["LogoTriadicPinkColor"]
                 ));
@@ -253,24 +253,24 @@ namespace Quavenor.ViewModels.Reports
 
                     if (CensusByResidentList != null && CensusByResidentList.Count != 0)
                     {
-                        var residents = CensusByResidentList.Where(payer =>
-                            payer.EntityId == SelectedFacility.DW_EntityID);
+                        var residents = CensusByResidentList.Where(resident =>
+                            resident.EntityId == SelectedFacility.DW_EntityID);
                         CensusByResidentSelectedList = new ObservableCollection<CensusByResidentDto>(residents);
 
                         // Only rows with TotalCensus equal to 1 are grouped under their payer.
                         // CensusList was cleared beforehand, so this builds the groups from
                         // scratch.
-                        foreach (var res in CensusByResidentSelectedList.Where(d => d.TotalCensus == 1).ToList())
+                        foreach (var resident in CensusByResidentSelectedList.Where(d => d.TotalCensus == 1).ToList())
                         {
-                            var censusByResident =
-                                CensusList.FirstOrDefault(resident => resident.Payer == res.Payer);
-                            if (censusByResident != null)
-                                censusByResident.Residents.Add(res);
+                            var payerGroup =
+                                CensusList.FirstOrDefault(payer => payer.Payer == resident.Payer);
+                            if (payerGroup != null)
+                                payerGroup.Residents.Add(resident);
                             else
-                                CensusList.Add(new CensusPayerListItem(res.Payer, res.PayerSortOrder,
+                                CensusList.Add(new CensusPayerListItem(resident.Payer, resident.PayerSortOrder,
                                     new ObservableCollection<CensusByResidentDto>
                                     {
-                                        res
+                                        resident
                                     }));
                         }
 
@@ -354,20 +354,20 @@ namespace Quavenor.ViewModels.Reports
         private void GetParams(IParameters parameters)
         {
             //Capture old facility
-            var oldFacility = false;
+            var facilityChanged = false;
             if (parameters.ContainsKey("SelectedFacility"))
             {
-                var oldFacilityName = SelectedFacility;
-                var newFacilityName =
+                var previousFacility = SelectedFacility;
+                var newFacility =
                     FacilitiesService.GetFacilities().Value.Find(x => x.FacName == (string) parameters["SelectedFacility"]);
 
-                oldFacility = oldFacilityName.DW_EntityID != newFacilityName.DW_EntityID;
+                facilityChanged = previousFacility.DW_EntityID != newFacility.DW_EntityID;
 
-                SelectedFacility = newFacilityName;
+                SelectedFacility = newFacility;
             }
 
             //Capture old date range
-            var oldDateRange = false;
+            var dateRangeChanged = false;
             if (parameters.ContainsKey("DateRangeList"))
             {
                 var newDateRange = (ObservableCollection<DateRangeItem>) parameters["DateRangeList"];
@@ -375,13 +375,13 @@ namespace Quavenor.ViewModels.Reports
 
                 var oldDateRangeName = DateRanges.First(x => x.IsSelected).Name;
 
-                oldDateRange = newDateRangeName != oldDateRangeName;
+                dateRangeChanged = newDateRangeName != oldDateRangeName;
 
                 DateRanges = newDateRange;
             }
 
             // The filter event is sent only when the facility or the date range actually changed.
-            if (oldDateRange || oldFacility)
+            if (dateRangeChanged || facilityChanged)
                 AppCenterService.TrackEvent(
                     "Report - Daily Census Screen - Filter",
                     new Dictionary<string, string>
@@ -392,14 +392,14 @@ namespace Quavenor.ViewModels.Reports
                 );
 
             //Validate if filters let you reload API Endpoint
-            if (oldDateRange)
+            if (dateRangeChanged)
             {
                 SubscribeToLoadData();
                 return;
             }
 
             //Validate if filters make calculations again or not
-            if (oldFacility) SelectDataFromSelectedFacility();
+            if (facilityChanged) SelectDataFromSelectedFacility();
         }
     }
 }

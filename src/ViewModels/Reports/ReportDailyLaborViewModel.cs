@@ -277,8 +277,8 @@ namespace Quavenor.ViewModels.Reports
                     vm => vm.LaborSummaryList,
                     vm => vm.LaborByEmployeeList,
                     vm => vm.LaborByCategory,
-                    (censusSummaryList, censusByResidentList, laborByCategory) =>
-                        censusSummaryList.Count > 0 && censusByResidentList.Count > 0 && laborByCategory.Count > 0)
+                    (laborSummaryList, laborByEmployeeList, laborByCategory) =>
+                        laborSummaryList.Count > 0 && laborByEmployeeList.Count > 0 && laborByCategory.Count > 0)
                 .Where(x => x)
                 .ObserveOn(RxApp.MainThreadScheduler)
                 .Do(x =>
@@ -312,7 +312,6 @@ namespace Quavenor.ViewModels.Reports
                     vm => vm.LaborSummary,
                     (categoryList, employeeList, summary) =>
                         categoryList.Count <= 0 && employeeList.Count <= 0 && summary == null)
-                .Select(x => x)
                 .ObserveOn(RxApp.MainThreadScheduler)
                 .ToPropertyEx(this, x => x.NoResults);
 
@@ -401,17 +400,16 @@ namespace Quavenor.ViewModels.Reports
                     if (LaborByEmployeeList != null && LaborByEmployeeList.Count != 0)
                     {
                         LaborByEmployeeSelectedList.AddRange(
-                            LaborByEmployeeList.Where(payer => payer.EntityId == SelectedFacility.DW_EntityID));
+                            LaborByEmployeeList.Where(employee => employee.EntityId == SelectedFacility.DW_EntityID));
 
                         // One group per distinct ReportingCategoryGroup, ordered by the group sort
                         // order of the first row seen for that group. DistinctBy keeps the first
                         // occurrence, so if rows of one group carry different sort orders, the
                         // first row's value decides the position.
-                        foreach (var groupString in LaborByEmployeeSelectedList.DistinctBy(x => x.ReportingCategoryGroup).OrderBy(x => x.ReportingCategoryGroupSortOrder).Select(x => x.ReportingCategoryGroup).ToList())
+                        foreach (var group in LaborByEmployeeSelectedList.DistinctBy(x => x.ReportingCategoryGroup).OrderBy(x => x.ReportingCategoryGroupSortOrder).Select(x => x.ReportingCategoryGroup).ToList())
                         {
-                            var group = groupString;
-                            var sortOrder = LaborByEmployeeSelectedList.Find(x => x.ReportingCategoryGroup == groupString).ReportingCategoryGroupSortOrder;
-                            var catList = new ObservableCollection<LaborByEmployeeDto>(LaborByEmployeeSelectedList.Where(x => x.ReportingCategoryGroup == groupString).DistinctBy(x => x.ReportingCategory).OrderBy(x => x.ReportingCategorySortOrder));
+                            var sortOrder = LaborByEmployeeSelectedList.Find(x => x.ReportingCategoryGroup == group).ReportingCategoryGroupSortOrder;
+                            var catList = new ObservableCollection<LaborByEmployeeDto>(LaborByEmployeeSelectedList.Where(x => x.ReportingCategoryGroup == group).DistinctBy(x => x.ReportingCategory).OrderBy(x => x.ReportingCategorySortOrder));
                             var employeeCatList = new ObservableCollection<LaborReportingCategoryItem>();
                             foreach (var category in catList)
                             {
@@ -421,7 +419,7 @@ namespace Quavenor.ViewModels.Reports
                                 var employeeList =
                                     new ObservableCollection<LaborByEmployeeDto>(
                                         LaborByEmployeeSelectedList.Where(x =>
-                                            x.ReportingCategoryGroup == groupString && x.ReportingCategory == cat));
+                                            x.ReportingCategoryGroup == group && x.ReportingCategory == cat));
 
                                 // Sums the hours per patient day of every employee row in this
                                 // group and category before rounding to two places. For example,
@@ -552,32 +550,32 @@ namespace Quavenor.ViewModels.Reports
         /// <param name="parameters">Parameters supplied by navigation</param>
         private void GetParams(IParameters parameters)
         {
-            var updatedFacility = false;
-            var updatedDate = false;
+            var facilityChanged = false;
+            var dateRangeChanged = false;
 
             if (parameters.ContainsKey("SelectedFacility"))
             {
-                var newSelectedFacility = SelectedFacility;
+                var previousFacility = SelectedFacility;
                 // The filter passes the facility by name. Find returns null for an unknown name,
                 // and the comparison on the next line would then throw. The same comparison also
                 // assumes SelectedFacility is already set.
-                var selectedFacilityNav = FacilitiesService.GetFacilities().Value.Find(x => x.FacName == (string) parameters["SelectedFacility"]);
-                updatedFacility = newSelectedFacility.DW_EntityID != selectedFacilityNav.DW_EntityID;
-                SelectedFacility = selectedFacilityNav;
+                var newFacility = FacilitiesService.GetFacilities().Value.Find(x => x.FacName == (string) parameters["SelectedFacility"]);
+                facilityChanged = previousFacility.DW_EntityID != newFacility.DW_EntityID;
+                SelectedFacility = newFacility;
             }
             
             if (parameters.ContainsKey("DateRangeList"))
             {
                 var filterDateRange = ((ObservableCollection<DateRangeItem>) parameters["DateRangeList"])
                     .First(x => x.IsSelected).Name;
-                var actualDateRange = DateRanges.First(x => x.IsSelected).Name;
-                updatedDate = filterDateRange != actualDateRange;
+                var currentDateRange = DateRanges.First(x => x.IsSelected).Name;
+                dateRangeChanged = filterDateRange != currentDateRange;
                 // The filter's collection replaces this screen's own collection, so later
                 // selections made in the filter act directly on these items.
                 DateRanges = (ObservableCollection<DateRangeItem>) parameters["DateRangeList"];
             }
             
-            if (updatedFacility || updatedDate)
+            if (facilityChanged || dateRangeChanged)
             {
                 AppCenterService.TrackEvent("Report - Daily Labor Screen - Filter",
                     new Dictionary<string, string>
@@ -586,11 +584,11 @@ namespace Quavenor.ViewModels.Reports
             
             // A date change needs new data from the services. A facility-only change can be
             // answered from the lists already loaded, by filtering them again.
-            if (updatedDate)
+            if (dateRangeChanged)
             {
                 SubscribeToLoadData();
             }
-            else if (updatedFacility)
+            else if (facilityChanged)
             {
                 SelectDataFromSelectedFacility();
             }

@@ -235,11 +235,11 @@ namespace Quavenor.ViewModels.Reports
                         return;
                     }
                     
-                    IEnumerable<DischargesByResidentDto> filteredPayers = DischargesByResidentList.Where(payer => payer.EntityId == SelectedFacility.DW_EntityID);
+                    IEnumerable<DischargesByResidentDto> facilityDischarges = DischargesByResidentList.Where(discharge => discharge.EntityId == SelectedFacility.DW_EntityID);
 
                     // The collection is replaced rather than filled so the NoResults binding,
                     // which watches the property reference, is re-evaluated.
-                    DischargesByResidentSelectedList = new ObservableCollection<DischargesByResidentDto>(filteredPayers);
+                    DischargesByResidentSelectedList = new ObservableCollection<DischargesByResidentDto>(facilityDischarges);
 
                     Error = false;
                 });
@@ -262,7 +262,7 @@ namespace Quavenor.ViewModels.Reports
                                     // skipped, so SelectedFacility is not reassigned and pushed
                                     // back to FacilitiesService by the SelectedFacility
                                     // observable.
-                                    if ((object)facility == (object)SelectedFacility)
+                                    if (facility == SelectedFacility)
                                     {
                                         return;
                                     }
@@ -310,36 +310,36 @@ namespace Quavenor.ViewModels.Reports
 
         private void GetParams(Prism.Common.IParameters parameters)
         {
-            var selectedFacilityResult = false;
-            var dateRangeResult = false;
+            var facilityChanged = false;
+            var dateRangeChanged = false;
 
             if (parameters.ContainsKey("SelectedFacility"))
             {
-                FacilityDto destinationFacility = SelectedFacility;
+                FacilityDto previousFacility = SelectedFacility;
                 // The filter page returns the facility as its name string, so it is resolved
                 // against the cached facility list by FacName.
-                FacilityDto originFacility = FacilitiesService.GetFacilities().Value.Find(x => x.FacName == (string)parameters["SelectedFacility"]);
+                FacilityDto newFacility = FacilitiesService.GetFacilities().Value.Find(x => x.FacName == (string)parameters["SelectedFacility"]);
 
                 // Facilities are compared by DW_EntityID rather than by reference, because the
                 // looked-up instance can differ from the current one.
-                selectedFacilityResult = destinationFacility.DW_EntityID != originFacility.DW_EntityID;
+                facilityChanged = previousFacility.DW_EntityID != newFacility.DW_EntityID;
 
-                SelectedFacility = originFacility;
+                SelectedFacility = newFacility;
             }
 
             if (parameters.ContainsKey("DateRangeList"))
             {
-                ObservableCollection<DateRangeItem> destinationDateRange = (ObservableCollection<DateRangeItem>)parameters["DateRangeList"];
+                ObservableCollection<DateRangeItem> newDateRanges = (ObservableCollection<DateRangeItem>)parameters["DateRangeList"];
                 // The returned collection must have at least one selected item, or First throws.
-                string myDateRange = destinationDateRange.First(x => x.IsSelected).Name;
+                string newDateRange = newDateRanges.First(x => x.IsSelected).Name;
                 string currentDateRange = DateRanges.First(x => x.IsSelected).Name;
 
-                dateRangeResult = myDateRange != currentDateRange;
+                dateRangeChanged = newDateRange != currentDateRange;
 
-                DateRanges = destinationDateRange;
+                DateRanges = newDateRanges;
             }
 
-            if (dateRangeResult || selectedFacilityResult)
+            if (dateRangeChanged || facilityChanged)
             {
                 AppCenterService.TrackEvent("Report - Discharges Screen - Filter Discharges", new Dictionary<string, string> { { "Facility", SelectedFacility.FacName }, { "DateRange", DateRanges.First(x => x.IsSelected).Name } });
             }
@@ -347,11 +347,11 @@ namespace Quavenor.ViewModels.Reports
             // A date range change reloads from CensusService, and the new items are refiltered
             // when they arrive. A facility-only change just refilters the list already loaded.
             // Checking the range first avoids doing both.
-            if (dateRangeResult)
+            if (dateRangeChanged)
             {
                 SubscribeToLoadData();
             }
-            else if (selectedFacilityResult)
+            else if (facilityChanged)
             {
                 SelectDataFromSelectedFacility();
             }

@@ -112,7 +112,7 @@ namespace Quavenor.ViewModels.Reports
 
             // The loader emits true while loading, so IsDataLoaded is its negation.
             this.WhenAnyObservable(vm => vm.CensusService.HospitalTransfersLoader)
-                .Select(clinicalCriticalLabsLoader => !clinicalCriticalLabsLoader)
+                .Select(hospitalTransfersLoader => !hospitalTransfersLoader)
                 .ObserveOn(RxApp.MainThreadScheduler)
                 .Do(x => IsDataLoaded = x)
                 .Subscribe();
@@ -170,7 +170,7 @@ namespace Quavenor.ViewModels.Reports
                 {
                     // Rows are matched on EntityId against the facility's DW_EntityID, not on its
                     // name.
-                    var facilityTransfers = ResidentsHospitalTransfers.Where(payer => payer.EntityId == SelectedFacility.DW_EntityID);
+                    var facilityTransfers = ResidentsHospitalTransfers.Where(transfer => transfer.EntityId == SelectedFacility.DW_EntityID);
                     ResidentsHospitalTransfersSelectedList = new ObservableCollection<HospitalTransferDto>(facilityTransfers);
                 }
                 else

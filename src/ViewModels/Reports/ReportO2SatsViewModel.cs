@@ -193,7 +193,7 @@ namespace Quavenor.ViewModels.Reports
             this.WhenAnyValue(vm => vm.ResidentsO2Sats)
                 .Where(x => x.Count > 0)
                 .Select(x => x.FirstOrDefault())
-                .Select((cs) => Util.GetMonthAndDate(cs.Date))
+                .Select(o2Sat => Util.GetMonthAndDate(o2Sat.Date))
                 .ObserveOn(RxApp.MainThreadScheduler)
                 .Do(x => ReportDate = x)
                 .Subscribe();

@@ -203,7 +203,7 @@ namespace Quavenor.ViewModels.Reports
             this.WhenAnyValue(vm => vm.ResidentsTemps)
                 .Where(x => x.Count > 0)
                 .Select(x => x.FirstOrDefault())
-                .Select(cs => Util.GetMonthAndDate(cs.Date))
+                .Select(temp => Util.GetMonthAndDate(temp.Date))
                 .ObserveOn(RxApp.MainThreadScheduler)
                 .Do(x => ReportDate = x)
                 .Subscribe();
@@ -261,7 +261,7 @@ namespace Quavenor.ViewModels.Reports
 
         public override void OnNavigatedTo(INavigationParameters parameters)
         {
-            AppCenterService.TrackEvent($"Tabs - {"Report"} - {"Temps"} Screen");
+            AppCenterService.TrackEvent("Tabs - Report - Temps Screen");
         }
 
         public override void OnNavigatedFrom(INavigationParameters parameters)
@@ -270,9 +270,9 @@ namespace Quavenor.ViewModels.Reports
             // is left for good (going back); a page opened over it leaves them running.
             if (parameters.GetNavigationMode() != NavigationMode.Back) return;
             _facilityDisposable.Dispose();
-            foreach (var cs in _clinicalServiceDisposableList)
+            foreach (var clinicalServiceDisposable in _clinicalServiceDisposableList)
             {
-                cs.Dispose();
+                clinicalServiceDisposable.Dispose();
             }
         }
 
