@@ -79,8 +79,8 @@ namespace Quavenor.ViewModels.Apps
          public static IEnumerable<ReportTileData> GetAppsList()
          {
              var tiles = new List<ReportTileData>();
-             var residentLookup = new ReportTileData("RESIDENT LOOKUP", 0, "\uE922");
-             var progressNotesLookup = new ReportTileData("PROGRESS NOTES LOOKUP", 0, "\uE920");
+             var residentLookup = new ReportTileData("RESIDENT LOOKUP", 0, QuavenorIconsFont.ResidentLookup);
+             var progressNotesLookup = new ReportTileData("PROGRESS NOTES LOOKUP", 0, QuavenorIconsFont.ProgressNotesLookup);
              tiles.AddRange(new[]
              {
                 residentLookup,

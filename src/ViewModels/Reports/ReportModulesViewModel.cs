@@ -64,15 +64,15 @@ namespace Quavenor.ViewModels.Reports
         {
             if (UserService.HasCensusModel())
             {
-                ReportModules.Add(new ReportModuleTileData("Census", ReportModulesService.GetReportCountForModule("Census"), "\uE90C"));
+                ReportModules.Add(new ReportModuleTileData("Census", ReportModulesService.GetReportCountForModule("Census"), QuavenorIconsFont.Census));
             }
             if (UserService.HasPayrollModel())
             {
-                ReportModules.Add(new ReportModuleTileData("Staffing", ReportModulesService.GetReportCountForModule("Staffing"), "\uE925"));
+                ReportModules.Add(new ReportModuleTileData("Staffing", ReportModulesService.GetReportCountForModule("Staffing"), QuavenorIconsFont.Staffing));
             }
             if (UserService.HasClinicalModel())
             {
-                ReportModules.Add(new ReportModuleTileData("Clinical", ReportModulesService.GetReportCountForModule("Clinical"), "\uE90D"));
+                ReportModules.Add(new ReportModuleTileData("Clinical", ReportModulesService.GetReportCountForModule("Clinical"), QuavenorIconsFont.Clinical));
             }
 
             // True only when none of the three checks passed.
