@@ -58,15 +58,15 @@ namespace Quavenor.Services
         {
             List<Models.ReportTileData> reportTileDataList = new List<Models.ReportTileData>();
             
-            Models.ReportTileData Census = new Models.ReportTileData("DAILY CENSUS", 0, "\ue90f");
-            Models.ReportTileData Admissions = new Models.ReportTileData("ADMISSIONS", 0, "\ue900");
-            Models.ReportTileData Discharges = new Models.ReportTileData("DISCHARGES", 0, "\ue911");
+            Models.ReportTileData Census = new Models.ReportTileData("DAILY CENSUS", 0, QuavenorIconsFont.DailyCensus);
+            Models.ReportTileData Admissions = new Models.ReportTileData("ADMISSIONS", 0, QuavenorIconsFont.Admissions);
+            Models.ReportTileData Discharges = new Models.ReportTileData("DISCHARGES", 0, QuavenorIconsFont.Discharges);
             
-            Models.ReportTileData StaffingSummary = new Models.ReportTileData("DAILY LABOR", 0, "\ue910");
+            Models.ReportTileData StaffingSummary = new Models.ReportTileData("DAILY LABOR", 0, QuavenorIconsFont.DailyLabor);
             
-            Models.ReportTileData CriticalLabs = new Models.ReportTileData("CRITICAL LABS", 0, "\ue91c");
-            Models.ReportTileData AbnormalVitals = new Models.ReportTileData("ABNORMAL VITALS", 0, "\ue927");
-            Models.ReportTileData HospitalTransfers = new Models.ReportTileData("HOSPITAL TRANSFERS", 0, "\ue91a");
+            Models.ReportTileData CriticalLabs = new Models.ReportTileData("CRITICAL LABS", 0, QuavenorIconsFont.LabCritical);
+            Models.ReportTileData AbnormalVitals = new Models.ReportTileData("ABNORMAL VITALS", 0, QuavenorIconsFont.Vital);
+            Models.ReportTileData HospitalTransfers = new Models.ReportTileData("HOSPITAL TRANSFERS", 0, QuavenorIconsFont.HospitalTransfer);
             Models.ReportTileData O2Sats = new Models.ReportTileData(Const.O2SatsString, 0, QuavenorIconsFont.Oxygen);
             Models.ReportTileData Temps = new Models.ReportTileData(Const.TempsString, 0, QuavenorIconsFont.Temperature);
             

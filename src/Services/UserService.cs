@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using System.Linq;
 using System.Reactive.Linq;
+using Quavenor.Helpers;
 using Quavenor.Rest.Dto;
 
 namespace Quavenor.Services
@@ -49,17 +50,17 @@ namespace Quavenor.Services
 
         public bool HasCensusModel()
         {
-            return _userModels.Contains("3");
+            return _userModels.Contains(Const.CensusModel);
         }
 
         public bool HasPayrollModel()
         {
-            return _userModels.Contains("5");
+            return _userModels.Contains(Const.PayrollModel);
         }
 
         public bool HasClinicalModel()
         {
-            return _userModels.Contains("19");
+            return _userModels.Contains(Const.ClinicalModel);
         }
 
         /// <summary>
