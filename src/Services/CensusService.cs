@@ -128,14 +128,13 @@ namespace Quavenor.Services
             // The error handler passed to Subscribe covers failures raised by the observable
             // itself, such as network faults. It sets the error stream and sets the loader back
             // to false, so the spinner stops there too.
-            HttpClientService.Rest().GetCensusSummary(startDate, endDate).Subscribe(x =>
+            HttpClientService.Rest().GetCensusSummary(startDate, endDate).Subscribe(result =>
             {
                 // The try/catch covers only ApiException raised while handling the response. Any
                 // other exception thrown in this block, for example from null Content, escapes the
                 // subscriber and skips the loader reset below.
                 try
                 {
-                    var result = x;
                     // A non-success status does not throw. The Refit error is read from
                     // result.Error and reported the same way as a caught ApiException.
                     if (result.IsSuccessStatusCode)
@@ -165,11 +164,10 @@ namespace Quavenor.Services
         {
             CensusByResidentLoader.OnNext(true);
 
-            HttpClientService.Rest().GetCensusByResident(startDate, endDate).Subscribe(x =>
+            HttpClientService.Rest().GetCensusByResident(startDate, endDate).Subscribe(result =>
             {
                 try
                 {
-                    var result = x;
                     if (result.IsSuccessStatusCode)
                     {
                         // Residents are sorted by FullName using the default string comparer,
@@ -195,11 +193,10 @@ namespace Quavenor.Services
         {
             AdmissionsByResidentLoader.OnNext(true);
 
-            HttpClientService.Rest().GetAdmissionsByResident(startDate, endDate).Subscribe(x =>
+            HttpClientService.Rest().GetAdmissionsByResident(startDate, endDate).Subscribe(result =>
             {
                 try
                 {
-                    var result = x;
                     if (result.IsSuccessStatusCode)
                     {
                         // Most recent admissions come first, and ties on the same FullDate are
@@ -225,11 +222,10 @@ namespace Quavenor.Services
         {
             DischargesByResidentLoader.OnNext(true);
 
-            HttpClientService.Rest().GetDischargesByResident(startDate, endDate).Subscribe(x =>
+            HttpClientService.Rest().GetDischargesByResident(startDate, endDate).Subscribe(result =>
             {
                 try
                 {
-                    var result = x;
                     if (result.IsSuccessStatusCode)
                     {
                         // Uses the same ordering as admissions: newest FullDate first, then
@@ -257,11 +253,10 @@ namespace Quavenor.Services
             // no sorting.
             CensusByPayerLoader.OnNext(true);
 
-            HttpClientService.Rest().GetCensusByPayer(startDate, endDate).Subscribe(x =>
+            HttpClientService.Rest().GetCensusByPayer(startDate, endDate).Subscribe(result =>
             {
                 try
                 {
-                    var result = x;
                     if (result.IsSuccessStatusCode)
                     {
                         CensusByPayerItems.OnNext(result.Content);
@@ -289,11 +284,10 @@ namespace Quavenor.Services
         {
             CensusTrendLoader.OnNext(true);
 
-            HttpClientService.Rest().GetCensusTrend().Subscribe(x =>
+            HttpClientService.Rest().GetCensusTrend().Subscribe(result =>
             {
                 try
                 {
-                    var result = x;
                     if (result.IsSuccessStatusCode)
                     {
                         CensusTrendItems.OnNext(result.Content);
@@ -325,9 +319,9 @@ namespace Quavenor.Services
                         // Sorting by DateOfTransfer descending, then by resident name, matches the
                         // ordering used for admissions and discharges so the lists read
                         // consistently.
-                        var res = hospitalTransfersResult.Content.OrderByDescending(x => x.DateOfTransfer).ThenBy(x => x.ResidentFullName).ToList();
+                        var transfers = hospitalTransfersResult.Content.OrderByDescending(x => x.DateOfTransfer).ThenBy(x => x.ResidentFullName).ToList();
 
-                        HospitalTransfersItems.OnNext(res);
+                        HospitalTransfersItems.OnNext(transfers);
                         HospitalTransfersError.OnNext(null);
                     }
                     else

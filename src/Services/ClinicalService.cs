@@ -165,11 +165,11 @@ namespace Quavenor.Services
             LoadClinicalProgressNotes(residentId);
         }
 
-        public void RefreshProgressNotesByEntityItem(int entityId, int days)
+        public void RefreshProgressNotesByEntityItem(int entityId, int hours)
         {
             ClinicalProgressNotesByEntityItems.OnNext(null);
             ClinicalProgressNotesByEntityError.OnNext(null);
-            LoadClinicalProgressNotesByEntity(entityId, days);
+            LoadClinicalProgressNotesByEntity(entityId, hours);
         }
 
         public void LoadClinicalTemps()
@@ -213,19 +213,19 @@ namespace Quavenor.Services
                         // client A and one for B give two entries, and A's TempsList holds three
                         // HighTemps.
                         var list = x.Content.DistinctBy(e => e.ClientId).OrderBy(o => o.FullName).ToList();
-                        foreach (var res in x.Content)
+                        foreach (var row in x.Content)
                         {
-                            var t = new HighTemps(res);
+                            var temp = new HighTemps(row);
                             // Find cannot return null here, because every ClientId in x.Content
                             // has an entry in list.
-                            var resList = list.Find(resident => resident.ClientId == res.ClientId);
+                            var resident = list.Find(entry => entry.ClientId == row.ClientId);
                             // TempsList is added to on the objects that came from x.Content, so
                             // the list is built fresh for each response and is not merged with
                             // earlier results.
-                            if (resList.TempsList != null)
-                                resList.TempsList.Add(t);
+                            if (resident.TempsList != null)
+                                resident.TempsList.Add(temp);
                             else
-                                resList.TempsList = new List<HighTemps> { t };
+                                resident.TempsList = new List<HighTemps> { temp };
                         }
                         ClinicalTempsItems.OnNext(list);
                         // On success the error is cleared, so a previous error message does not
@@ -268,14 +268,14 @@ namespace Quavenor.Services
                         // Groups rows by ClientId the same way as temps: one entry per client,
                         // sorted by FullName, with every reading for that client in its SatsList.
                         var list = x.Content.DistinctBy(e => e.ClientId).OrderBy(o => o.FullName).ToList();
-                        foreach (var res in x.Content)
+                        foreach (var row in x.Content)
                         {
-                            var o2 = new CovidO2Sats(res);
-                            var resList = list.Find(resident => resident.ClientId == res.ClientId);
-                            if (resList.SatsList != null)
-                                resList.SatsList.Add(o2);
+                            var o2 = new CovidO2Sats(row);
+                            var resident = list.Find(entry => entry.ClientId == row.ClientId);
+                            if (resident.SatsList != null)
+                                resident.SatsList.Add(o2);
                             else
-                                resList.SatsList = new List<CovidO2Sats> { o2 };
+                                resident.SatsList = new List<CovidO2Sats> { o2 };
                         }
                         ClinicalO2SatItems.OnNext(list);
                         ClinicalO2SatError.OnNext(null);
@@ -309,14 +309,14 @@ namespace Quavenor.Services
                         // dates are equal. Each order's LabsList ends up holding every result row
                         // with that order number.
                         var list = x.Content.DistinctBy(e => e.OrderNumber).OrderByDescending(o => o.ReportedDate).ThenBy(p => p.FullName).ToList();
-                        foreach (var res in x.Content)
+                        foreach (var row in x.Content)
                         {
-                            var lab = new CriticalLabs(res);
-                            var resList = list.Find(order => order.OrderNumber == res.OrderNumber);
-                            if (resList.LabsList != null)
-                                resList.LabsList.Add(lab);
+                            var lab = new CriticalLabs(row);
+                            var order = list.Find(entry => entry.OrderNumber == row.OrderNumber);
+                            if (order.LabsList != null)
+                                order.LabsList.Add(lab);
                             else
-                                resList.LabsList = new List<CriticalLabs> { lab };
+                                order.LabsList = new List<CriticalLabs> { lab };
                         }
                         ClinicalCriticalLabsItems.OnNext(list);
                         ClinicalCriticalLabsError.OnNext(null);
@@ -401,11 +401,10 @@ namespace Quavenor.Services
             }, ProgressNotesErrorState);
         }
 
-        public void LoadClinicalProgressNotesByEntity(int  entityId, int days)
+        public void LoadClinicalProgressNotesByEntity(int entityId, int hours)
         {
             ClinicalProgressNotesByEntityLoader.OnNext(true);
             // The argument is already the window in hours (24, 72 or 168) and is sent as it is.
-            var hours = days;
             HttpClientService.Rest().GetProgressNotesByEntity(entityId, hours).Subscribe(x =>
             {
                 try

@@ -25,11 +25,7 @@ namespace Quavenor.Services
 
         void LoadClinicalProgressNotes(string residentId);
 
-        /// <summary>
-        /// The parameter here is named days, while the REST call and
-        /// RefreshProgressNotesByEntityItem take hours.
-        /// </summary>
-        void LoadClinicalProgressNotesByEntity(int entityId, int days);
+        void LoadClinicalProgressNotesByEntity(int entityId, int hours);
 
         /// <summary>
         /// Refresh methods are paired with their own refresh loader subjects, so a refresh

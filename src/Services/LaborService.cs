@@ -83,12 +83,10 @@ namespace Quavenor.Services
             
             // No subscription handle is kept; each call starts its own request, and whichever
             // response arrives last sets the items.
-            HttpClientService.Rest().GetLaborSummary(AllReportingCategories, startDate, endDate).Subscribe(x =>
+            HttpClientService.Rest().GetLaborSummary(AllReportingCategories, startDate, endDate).Subscribe(response =>
             {
                 try
                 {
-                    var response = x;
-
                     if (response.IsSuccessStatusCode)
                     {
                         LaborSummaryItems.OnNext(response.Content);
@@ -118,12 +116,10 @@ namespace Quavenor.Services
             LaborDirectCareSummaryLoader.OnNext(true);
             
             // This request takes only the category filter, with no date range.
-            HttpClientService.Rest().GetLaborSummary(DirectCareReportingCategories).Subscribe(x =>
+            HttpClientService.Rest().GetLaborSummary(DirectCareReportingCategories).Subscribe(response =>
             {
                 try
                 {
-                    var response = x;
-
                     if (response.IsSuccessStatusCode)
                     {
                         LaborDirectCareSummaryItems.OnNext(response.Content);
@@ -146,12 +142,10 @@ namespace Quavenor.Services
         {
             LaborByEmployeeLoader.OnNext(true);
             
-            HttpClientService.Rest().GetLaborByEmployee(startDate, endDate).Subscribe(x =>
+            HttpClientService.Rest().GetLaborByEmployee(startDate, endDate).Subscribe(response =>
             {
                 try
                 {
-                    var response = x;
-                
                     if (response.IsSuccessStatusCode)
                     {
                         LaborByEmployeeItems.OnNext(response.Content);
@@ -174,12 +168,10 @@ namespace Quavenor.Services
         {
             LaborDirectCareTrendLoader.OnNext(true);
 
-            HttpClientService.Rest().GetLaborTrend(DirectCareReportingCategories).Subscribe(x =>
+            HttpClientService.Rest().GetLaborTrend(DirectCareReportingCategories).Subscribe(response =>
             {
                 try
                 {
-                    var response = x;
-                
                     if (response.IsSuccessStatusCode)
                     {
                         LaborDirectCareTrendItems.OnNext(response.Content);
@@ -205,12 +197,10 @@ namespace Quavenor.Services
         {
             LaborByCategoryLoader.OnNext(true);
             
-            HttpClientService.Rest().GetLaborByCategory(startDate, endDate).Subscribe(x =>
+            HttpClientService.Rest().GetLaborByCategory(startDate, endDate).Subscribe(response =>
             {
                 try
                 {
-                    var response = x;
-
                     if (response.IsSuccessStatusCode)
                     {
                         // The published list is the server order reversed; for example [A, B, C]
@@ -242,12 +232,10 @@ namespace Quavenor.Services
         {
             LaborByCategoryLoader.OnNext(true);
             
-            HttpClientService.Rest().GetLaborByCategory().Subscribe(x =>
+            HttpClientService.Rest().GetLaborByCategory().Subscribe(response =>
             {
                 try
                 {
-                    var response = x;
-
                     if (response.IsSuccessStatusCode)
                     {
                         LaborByCategoryItems.OnNext(response.Content.Select(labor =>

@@ -82,11 +82,10 @@ namespace Quavenor.Services
             
             // A non-success status or empty body goes to the error state while ResidentItem keeps
             // its last value.
-            HttpClientService.Rest().GetResident(residentId).Subscribe(x =>
+            HttpClientService.Rest().GetResident(residentId).Subscribe(response =>
             {
                 try
                 {
-                    var response = x;
                     if (response.IsSuccessStatusCode && response.Content != null)
                     {
                         ResidentItem.OnNext(response.Content);
@@ -147,11 +146,10 @@ namespace Quavenor.Services
         {
             ResidentsLoader.OnNext(true);
             
-            HttpClientService.Rest().GetResidents(entityId, true).Subscribe(x =>
+            HttpClientService.Rest().GetResidents(entityId, true).Subscribe(response =>
             {
                 try
                 {
-                    var response = x;
                     if (response.IsSuccessStatusCode && response.Content != null)
                     {
                         // Ordering uses the default string comparer on ResidentFullName, so the

@@ -43,10 +43,8 @@ namespace Quavenor.Rest.Dto
 				if (SelectedKeyWords == null || SelectedKeyWords.Length == 0)
 					return null;
 
-				// ToArray copies the array; string.Join over the original would give the same
-				// result, e.g. "fall, pain".
-				var keywords = SelectedKeyWords.ToArray();
-				return string.Join(", ", keywords);
+				// For example "fall, pain".
+				return string.Join(", ", SelectedKeyWords);
 			}
 		}
 
