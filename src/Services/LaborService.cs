@@ -205,10 +205,7 @@ namespace Quavenor.Services
                     {
                         // The published list is the server order reversed; for example [A, B, C]
                         // becomes [C, B, A].
-                        LaborByCategoryItems.OnNext(response.Content.Select(labor =>
-                        {
-                            return labor;
-                        }).Reverse().ToList());
+                        LaborByCategoryItems.OnNext(Enumerable.Reverse(response.Content).ToList());
                         LaborByCategoryError.OnNext(null);
                     }
                     else
@@ -238,10 +235,7 @@ namespace Quavenor.Services
                 {
                     if (response.IsSuccessStatusCode)
                     {
-                        LaborByCategoryItems.OnNext(response.Content.Select(labor =>
-                        {
-                            return labor;
-                        }).Reverse().ToList());
+                        LaborByCategoryItems.OnNext(Enumerable.Reverse(response.Content).ToList());
                         LaborByCategoryError.OnNext(null);
                     }
                     else
