@@ -20,21 +20,15 @@ namespace Quavenor.Views.Reports
             // converter, the message's does not, so changing either side changes which one shows.
             this.WhenActivated(disposableRegistration =>
             {
-				/// <summary>
-                /// Bind ViewModel to scroll view
-                /// </summary>
+                // Bind ViewModel to scroll view
                 this.OneWayBind(ViewModel, vm => vm.NoReportModules, view => view.ScrollView.IsVisible, Helpers.Util.ViewModelToViewConverterFunc)
                 .DisposeWith(disposableRegistration);
 
-                /// <summary>
-                /// Bind ViewModel to body template
-                /// </summary>
+                // Bind ViewModel to body template
                 this.OneWayBind(ViewModel, vm => vm.NoReportModules, view => view.NoReportModulesMessageTemplate.IsVisible)
                 .DisposeWith(disposableRegistration);
 
-                /// <summary>
-                /// Bind ViewModel to list
-                /// </summary>
+                // Bind ViewModel to list
                 this.OneWayBind(ViewModel, vm => vm.ReportModules, view => view.ReportModulesList.ItemsSource)
                 .DisposeWith(disposableRegistration);
 
