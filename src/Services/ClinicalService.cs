@@ -215,7 +215,7 @@ namespace Quavenor.Services
                         var list = x.Content.DistinctBy(e => e.ClientId).OrderBy(o => o.FullName).ToList();
                         foreach (var row in x.Content)
                         {
-                            var temp = new HighTemps(row);
+                            var highTemp = new HighTemps(row);
                             // Find cannot return null here, because every ClientId in x.Content
                             // has an entry in list.
                             var resident = list.Find(entry => entry.ClientId == row.ClientId);
@@ -223,9 +223,9 @@ namespace Quavenor.Services
                             // the list is built fresh for each response and is not merged with
                             // earlier results.
                             if (resident.TempsList != null)
-                                resident.TempsList.Add(temp);
+                                resident.TempsList.Add(highTemp);
                             else
-                                resident.TempsList = new List<HighTemps> { temp };
+                                resident.TempsList = new List<HighTemps> { highTemp };
                         }
                         ClinicalTempsItems.OnNext(list);
                         // On success the error is cleared, so a previous error message does not
